@@ -1,0 +1,57 @@
+using UnityEngine;
+using UnityEngine.Events;
+
+/// <summary>
+/// Counts how many times the first touch enters rubZone from outside and fires OnRubTriggered on
+/// the RubsCountForTrigger-th entry.
+/// </summary>
+public class RubDetector : MonoBehaviour
+{
+	public int RubsCountForTrigger = 5;
+
+	public RectTransform rubZone;
+
+	public UnityEvent OnRubTriggered;
+
+	private bool rubInProgress;
+
+	private bool touched;
+
+	private int touchesCount;
+
+	public void Update()
+	{
+		rubInProgress = Input.touchCount > 0;
+		if (rubInProgress)
+		{
+			Touch touch = Input.touches[0];
+			bool flag = RectTransformUtility.RectangleContainsScreenPoint(rubZone, touch.position);
+			// Acts only when the inside/outside state changes; a touch that starts inside counts
+			// as one entry.
+			if ((flag && !touched) || (!flag && touched))
+			{
+				if (flag && !touched)
+				{
+					touchesCount++;
+					// With 5, the fifth entry fires. The count is not reset here, so each later
+					// entry during the same touch fires again.
+					if (touchesCount >= RubsCountForTrigger)
+					{
+						if (OnRubTriggered != null)
+						{
+							OnRubTriggered.Invoke();
+						}
+						rubInProgress = false;
+					}
+				}
+				touched = flag;
+			}
+		}
+		else
+		{
+			// Lifting every finger resets the gesture.
+			touched = false;
+			touchesCount = 0;
+		}
+	}
+}
