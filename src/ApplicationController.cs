@@ -152,7 +152,7 @@ public class ApplicationController : Singleton<ApplicationController>
         if (!PlayerPrefs.HasKey("notifications")) PlayerPrefs.SetInt("notifications", 1);
     }
 
-    public void RateGameLogic(System.Action callback)
+    public void RateGameLogic(System.Action callback = null)
     {
         // The callback runs after a 4.1-second delay, never at once. It may be null.
         LeanTween.delayedCall(4.1f, () =>

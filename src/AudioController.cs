@@ -3,8 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 
-//Massive of sounds
-public enum SoundType {Tap, FruitProgressTap, FruitDragon, HexFormOpen, HexFormClose, HexPrizeEarn, HexPrizeEarnHeart, HexPrizeEarnHint, HexWheelWin, HexWheelBlock, HexDrag, HexWheelBar, HexWheelSpin, UpHeart, UpHint, HeartOut, HintOut, HintPick, HeartPick, CircleJump, CircleLose, CircleWin, HintUse, CircleLaser, CircleFx}
 
 /// <summary>
 /// Single owner of all game audio; sounds, the circle-jump sound and music each play on their own

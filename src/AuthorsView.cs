@@ -67,6 +67,7 @@ public class AuthorsView : Singleton<AuthorsView>, IView
 	public void MailTo()
 	{
 		string subject = Localization.GetText("mail_subject");
+		Application.OpenURL("mailto:" + BuildConfigurator.Instance.Common.ContactMail + "?subject=" + System.Uri.EscapeDataString(subject));
 	}
 
 	/// <summary>

@@ -637,8 +637,8 @@ public class EducationPanel : MonoBehaviour, IOverlay, IPopup
         tmpCell.background.rectTransform.SetAsFirstSibling();
         tmpCell.background.enabled = false;
 
-        // Only a cell whose hex has RotationType.None is dimmed to 0.6 alpha.
-        if (boardCell.boardHex.cellInfo.hexInfo.rotationType == RotationType.None)
+        // Only a cell whose hex has RotationType.NoRotate is dimmed to 0.6 alpha.
+        if (boardCell.boardHex.cellInfo.hexInfo.rotationType == RotationType.NoRotate)
             tmpCell.boardHex.background.CrossFadeAlpha(0.6f, 0.05f, true);
 
         var oldCellInfo = boardCell.boardHex.cellInfo;

@@ -235,7 +235,7 @@ public class FinishPanel : MonoBehaviour,IOverlay,IPopup
 				break;
 		}
 
-		Jallaren.Instance.EvroRex("level",
+		Jallaren.Instance.Send56aEvent("level",
 			new KeyValuePair<string, string>("levelid", levelNum.ToString()),
 			new KeyValuePair<string, string>("difficulty", diff.ToString()));
 

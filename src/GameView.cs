@@ -157,7 +157,7 @@ public class GameView : Singleton<GameView>, IView
             Treasure treasure = Singleton<TreasuryController>.inst.FindTreasureForLevel(currentLevel.title);
             if (treasure != null && !treasure.Unlocked)
             {
-                Int32 openedTreasureId = treasure.treasuryId;
+                string openedTreasureId = treasure.treasuryId;
             }
             int total = Singleton<LevelSerialization>.inst.GetLevelTotalNumber(currentLevel);
             Singleton<PlayerProgressManager>.inst.RefreshAvailableLevels(currentLevel.pack);

@@ -56,13 +56,14 @@ public class NotificationController : Singleton<NotificationController>
 
     private void ClearNotifications()
     {
+        LocalNotifications.CancelAll();
     }
 
     private void SaveOpeningNotification()
     {
 
-		// Type is always 0 here, so the hint reward branch below never runs.
-		int type = 0;
+		// The id of the reminder the game was opened from, else 0.
+		int type = LocalNotifications.OpenedFromId;
 
         if(type < 0)
             return;
@@ -130,7 +131,7 @@ public class NotificationController : Singleton<NotificationController>
 
 
         string title = Localization.GetText("common_notification_title");
-
+        LocalNotifications.Schedule(type, timeInSec, title, message);
 
     }
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Data-only component; nothing here reads or sets its fields.
+/// Records which pool of ObjectsPool an object belongs to and whether it sits in the pool.
 /// </summary>
 public class PoolObject : MonoBehaviour
 {

@@ -242,6 +242,7 @@ public class ServerConfig : Singleton<ServerConfig>
     private void Start()
     {
         ConfigUpdated = false;
+        StartCoroutine(UpdateConfigFromServer());
     }
 
     /// <summary>

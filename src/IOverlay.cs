@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks a popup that ViewManager shows over the current one without tracking it.
+/// </summary>
+public interface IOverlay
+{
+}

@@ -1,0 +1,128 @@
+// Stand-in for the UnityEngine engine's web requests (WWW, WWWForm, UnityWebRequest; not the engine itself): real HTTP through one shared HttpClient, run as tasks so the frame loop never waits.
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Http;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+    public partial class WWWForm
+    {
+        internal readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
+        public void AddField(string fieldName, string value) => fields.Add(new KeyValuePair<string, string>(fieldName, value));
+    }
+
+    internal static class Http
+    {
+        static readonly HttpClient client = new HttpClient(new HttpClientHandler { AutomaticDecompression = DecompressionMethods.All }) { Timeout = TimeSpan.FromSeconds(10) };
+
+        // Runs the request; done(code, body, error) is called on a worker thread when it ends.
+        internal static void Send(string method, string url, HttpContent content, IEnumerable<KeyValuePair<string, string>> headers, Action<long, string, string> done)
+        {
+            Task.Run(async () =>
+            {
+                long code = 0;
+                string body = "", error = null;
+                try
+                {
+                    using (var msg = new HttpRequestMessage(new HttpMethod(method), url) { Content = content })
+                    {
+                        if (headers != null)
+                            foreach (KeyValuePair<string, string> h in headers)
+                                if (!msg.Headers.TryAddWithoutValidation(h.Key, h.Value)) content?.Headers.TryAddWithoutValidation(h.Key, h.Value);
+                        using (HttpResponseMessage resp = await client.SendAsync(msg))
+                        {
+                            code = (long)resp.StatusCode;
+                            body = await resp.Content.ReadAsStringAsync();
+                            if (!resp.IsSuccessStatusCode) error = "HTTP/1.1 " + code + " " + resp.ReasonPhrase;
+                        }
+                    }
+                }
+                catch (TaskCanceledException) { error = "Request timeout"; }
+                catch (Exception e) { error = "Cannot connect to destination host: " + e.Message; }
+                done(code, body, error);
+            });
+        }
+    }
+
+    public partial class WWW : CustomYieldInstruction, IDisposable
+    {
+        volatile bool done;
+        public string url { get; }
+        public string text { get; private set; } = "";
+        public string error { get; private set; }
+        public bool isDone => done;
+        public override bool keepWaiting => !done;
+
+        public WWW(string url) : this(url, null, null) { }
+        public WWW(string url, WWWForm form) : this(url, form, null, null) { }
+        public WWW(string url, byte[] postData, Dictionary<string, string> headers) : this(url, null, postData, headers) { }
+
+        WWW(string url, WWWForm form, byte[] postData, Dictionary<string, string> headers)
+        {
+            this.url = url;
+            HttpContent content = form != null ? new FormUrlEncodedContent(form.fields) : postData != null ? new ByteArrayContent(postData) : null;
+            Http.Send(content == null ? "GET" : "POST", url, content, headers, (code, body, err) => { text = body; error = err; done = true; });
+        }
+
+        public void Dispose() { }
+    }
+
+}
+
+namespace UnityEngine.Networking
+{
+    public partial class DownloadHandler
+    {
+        public string text { get; internal set; } = "";
+    }
+
+    public partial class UnityWebRequestAsyncOperation : AsyncOperation
+    {
+        public UnityWebRequest webRequest { get; internal set; }
+    }
+
+    public partial class UnityWebRequest : IDisposable
+    {
+        readonly List<KeyValuePair<string, string>> headers = new List<KeyValuePair<string, string>>();
+        readonly HttpContent content;
+        UnityWebRequestAsyncOperation operation;
+        public string url { get; }
+        public string method { get; }
+        public bool chunkedTransfer { get; set; }
+        public bool useHttpContinue { get; set; } = true;
+        public DownloadHandler downloadHandler { get; } = new DownloadHandler();
+        public string error { get; private set; }
+        public long responseCode { get; private set; }
+        public bool isDone => operation != null && operation.isDone;
+
+        UnityWebRequest(string url, string method, HttpContent content)
+        {
+            this.url = url;
+            this.method = method;
+            this.content = content;
+        }
+
+        public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, "GET", null);
+        public static UnityWebRequest Post(string uri, WWWForm formData) => new UnityWebRequest(uri, "POST", new FormUrlEncodedContent(formData.fields));
+
+        public void SetRequestHeader(string name, string value) => headers.Add(new KeyValuePair<string, string>(name, value));
+
+        public UnityWebRequestAsyncOperation SendWebRequest()
+        {
+            if (operation != null) return operation;
+            operation = new UnityWebRequestAsyncOperation { webRequest = this };
+            Http.Send(method, url, content, headers, (code, body, err) =>
+            {
+                responseCode = code;
+                downloadHandler.text = body;
+                error = err;
+                operation.done = true;
+            });
+            return operation;
+        }
+
+        public void Dispose() { }
+    }
+}
