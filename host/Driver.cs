@@ -127,7 +127,7 @@ public static class Driver
 	{
 		HexInfo hex = cell.boardHex == null || cell.boardHex.cellInfo == null ? null : cell.boardHex.cellInfo.hexInfo;
 		if (hex == null) return "cell " + cell.cellIndex + ": empty";
-		string edges = string.Join(" ", Enum.GetValues(typeof(LineDirectionType)).Cast<LineDirectionType>().Select(d => d + "=" + hex.ColorFor(d)));
+		string edges = string.Join(" ", hex.RealValues.Where(d => hex.GetColor(d) != LineColorType.NoColor).Select(d => d + "=" + hex.GetColor(d)));
 		return "cell " + cell.cellIndex + ": " + edges + (hex.@fixed ? " fixed" : "") + (cell.isSolved() ? " solved" : "");
 	}
 }

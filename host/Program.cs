@@ -36,7 +36,7 @@ public static class Program
 				}
 				catch (Exception e)
 				{
-					Console.WriteLine("ERROR " + (e.InnerException ?? e).Message);
+					Console.WriteLine("ERROR " + (e.InnerException ?? e));
 				}
 				Console.Write(Driver.Describe());
 				clock.Restart();

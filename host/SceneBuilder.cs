@@ -85,6 +85,8 @@ public static class SceneBuilder
 		GameView game = Singleton<GameView>.inst;
 		game.background = Child<RectTransform>(game.transform, "background");
 		game.background.sizeDelta = new Vector2(Screen.width, Screen.height);
+		game.hintBtn = Child<Button>(game.transform, "hintBtn");
+		game.hintsCountText = Child<Text>(Child<Image>(game.hintBtn.transform, "badge").transform, "hintsCountText");
 		game.board = Child<GameBoard>(game.transform, "board");
 		game.board.CellSocketPrefab = CellPrefab(prefabs.transform);
 		game.board.background = Child<Image>(game.board.transform, "background");
@@ -145,7 +147,7 @@ public static class SceneBuilder
 		{
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 			{
-				if (!f.IsPublic && !f.IsDefined(typeof(SerializeField)) || f.IsNotSerialized || f.FieldType == typeof(Transform))
+				if (!f.IsPublic && !f.IsDefined(typeof(SerializeField)) || f.FieldType == typeof(Transform))
 				{
 					continue;
 				}

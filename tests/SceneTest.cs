@@ -1,0 +1,62 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test starts the program as a fresh install: the scene built by the host, woken and run
+/// one frame, with PlayerPrefs in a new folder. Frames run on simulated time.
+/// </summary>
+public abstract class SceneTest : IDisposable
+{
+	protected SceneTest()
+	{
+		EngineLoop.Reset();
+		string folder = Path.Combine(Path.GetTempPath(), "hexgame-test-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(folder);
+		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", folder);
+		LocalNotifications.Scheduled.Clear();
+		LocalNotifications.OpenedFromId = 0;
+		CloudSave.Sent.Clear();
+		BeforeStart(folder);
+		SceneBuilder.Build();
+		EngineLoop.Frame(Driver.FrameTime);
+	}
+
+	/// <summary>Files a test lays in the data folder before the program starts.</summary>
+	protected virtual void BeforeStart(string folder)
+	{
+	}
+
+	protected static void Do(params string[] commands)
+	{
+		foreach (string command in commands)
+		{
+			Driver.Execute(command);
+		}
+	}
+
+	protected static string Screen
+	{
+		get { return Driver.Describe(); }
+	}
+
+	protected static T Inst<T>() where T : MonoBehaviour
+	{
+		return Singleton<T>.inst;
+	}
+
+	/// <summary>Plays level 1-1 from the main menu to its finish.</summary>
+	protected static void PlayFirstLevel()
+	{
+		Do("press MainMenu ShowPacks", "press PackView:pack1 ShowPack", "press LevelView:1 PlayLevel", "touch 10 10", "release", "wait 1", "drag 0 1", "wait 3");
+	}
+
+	public void Dispose()
+	{
+		Assert.Empty(EngineLoop.Exceptions);
+		EngineLoop.Reset();
+	}
+}
