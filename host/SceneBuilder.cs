@@ -43,7 +43,8 @@ public static class SceneBuilder
 
 	static readonly Queue<Component> toFill = new Queue<Component>();
 
-	public static GameObject Build()
+	// configure, if given, sets the scene's serialized values (build settings) before it wakes.
+	public static GameObject Build(Action configure = null)
 	{
 		GameObject root = new GameObject("Canvas");
 		root.SetActive(false);
@@ -104,10 +105,17 @@ public static class SceneBuilder
 			Fill(toFill.Dequeue());
 		}
 		Singleton<OffersController>.inst.offerBtns = new[] { packsMenu.offerBtn, Singleton<LevelsMenuView>.inst.offerBtn };
+		Singleton<InputPopUp>.inst.input.textComponent = Child<Text>(Singleton<InputPopUp>.inst.input.transform, "Text");
 		Singleton<BuildTypeSettings>.inst.AdvancedLastLevel = "2-32";
 		Singleton<BuildTypeSettings>.inst.MasterLastLevel = "3-2";
+		game.hintText.enabled = false; // the hint-mode caption is off until hint mode starts
+		// The finish panel's treasury tutorial and prize stay hidden until a boss win shows them.
+		game.finishPanel.tutorial.SetActive(false);
+		game.finishPanel.prizeImage.gameObject.SetActive(false);
+		game.finishPanel.prizeShine.gameObject.SetActive(false);
 		views.ForEach(v => v.SetActive(false));
 		circleContainer.SetActive(false);
+		if (configure != null) configure();
 		root.SetActive(true);
 		return root;
 	}

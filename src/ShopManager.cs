@@ -107,6 +107,13 @@ public class ShopManager : Singleton<ShopManager>
                 default:
                     return;
             }
+            // A purchase the player made (not a restored or owned one) is registered and validated.
+            if (purchaseClicked && result.Receipt != null)
+            {
+                BraviNor.ConsoleUtils utils = Singleton<BraviNor.ConsoleUtils>.inst;
+                utils.RegisterInApp(result.Info.StoreShortId, result.Info.DefaultPriceInt, result.Receipt, result.Signature);
+                utils.StartCoroutine(utils.ValidatePurchase(result.Receipt, result.Signature, null));
+            }
         }
 
         if (purchaseCallback != null)

@@ -274,6 +274,7 @@ public class ShopView : Singleton<ShopView>, IView
         {
             int hints = BuildConfigurator.Instance.Hints.VideoHints;
             Singleton<PlayerProgressManager>.inst.IncreaseHintsAvailible(hints);
+            Singleton<PlayerProgressManager>.inst.TakeVideoHint();
             OnShow();
             Singleton<PopUp>.inst.PopupInfo(string.Format(Singleton<Localization>.inst["util_finishAd"], hints));
         };

@@ -7,13 +7,15 @@ using Newtonsoft.Json.Serialization;
 
 namespace JsonFx.Json
 {
-    // Public fields and settable public properties only; read-only properties are neither read nor written.
+    // Public fields and settable public properties only; read-only properties are neither read nor written. A list read from
+    // JSON replaces the one the constructor made, as JsonFx sets each member to the value it read.
     internal class JsonFxContract : DefaultContractResolver
     {
         internal static readonly JsonSerializerSettings Settings = new JsonSerializerSettings
         {
             ContractResolver = new JsonFxContract(),
             NullValueHandling = NullValueHandling.Ignore,
+            ObjectCreationHandling = ObjectCreationHandling.Replace,
             Converters = { new StringEnumConverter() }
         };
 

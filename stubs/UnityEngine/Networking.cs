@@ -13,13 +13,18 @@ namespace UnityEngine
         public void AddField(string fieldName, string value) => fields.Add(new KeyValuePair<string, string>(fieldName, value));
     }
 
-    internal static class Http
+    public static partial class Http
     {
+        // Each request sent, as "METHOD url" and its form fields; printed too, and cleared on EngineLoop.Reset.
+        public static readonly List<string> Sent = new List<string>();
+        static Http() { EngineLoop.OnReset += Sent.Clear; }
         static readonly HttpClient client = new HttpClient(new HttpClientHandler { AutomaticDecompression = DecompressionMethods.All }) { Timeout = TimeSpan.FromSeconds(10) };
 
         // Runs the request; done(code, body, error) is called on a worker thread when it ends.
         internal static void Send(string method, string url, HttpContent content, IEnumerable<KeyValuePair<string, string>> headers, Action<long, string, string> done)
         {
+            Sent.Add(method + " " + url + (content is FormUrlEncodedContent ? " " + content.ReadAsStringAsync().Result : ""));
+            Console.WriteLine("HTTP " + Sent[Sent.Count - 1]);
             Task.Run(async () =>
             {
                 long code = 0;
