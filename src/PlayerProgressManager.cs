@@ -297,7 +297,7 @@ public class PlayerProgressManager : Singleton<PlayerProgressManager>
         foreach(LevelListItemInfo levelInfo in Singleton<LevelSerialization>.inst.AllLevelsList)
         {
             PlayerPrefs.DeleteKey("level_completed_" + levelInfo.title);
-            PlayerPrefs.DeleteKey("boss_hints_left_" + levelInfo.title);
+            PlayerPrefs.DeleteKey("boss_hints_left_" + levelInfo.fileName);
         }
 
         RemoveAllUncompletedGames();

@@ -300,7 +300,7 @@ public class ServerConfig : Singleton<ServerConfig>
 
         // Listeners stay in the list after being called. A later update would call them again
         // unless they unsubscribe.
-        foreach (System.Action listener in initListeners)
+        foreach (System.Action listener in initListeners.ToArray())
         {
             listener();
         }

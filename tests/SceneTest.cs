@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -14,6 +15,15 @@ public abstract class SceneTest : IDisposable
 	protected SceneTest()
 	{
 		EngineLoop.Reset();
+		// The store connection, the build settings and the drag are process-wide statics that
+		// outlive a scene, as in the engine; each test starts as a new process would.
+		foreach (string name in new[] { "storeController", "storeExtensionProvider" })
+		{
+			typeof(InAppController).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		}
+		typeof(BuildConfigurator).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		typeof(RecomendationPopup).GetField("serverConfigDO", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		BoardHex.draggingHex = null;
 		string folder = Path.Combine(Path.GetTempPath(), "hexgame-test-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(folder);
 		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", folder);

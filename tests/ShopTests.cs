@@ -7,22 +7,8 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-/// <summary>
-/// The store controller and the build settings are process-wide statics, as in the engine, where
-/// they outlive a scene: they are dropped after each test so the next one starts unconnected.
-/// </summary>
-public abstract class StoreTest : SceneTest, IDisposable
+public abstract class StoreTest : SceneTest
 {
-	void IDisposable.Dispose()
-	{
-		foreach (string name in new[] { "storeController", "storeExtensionProvider" })
-		{
-			typeof(InAppController).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		}
-		typeof(BuildConfigurator).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		Dispose();
-	}
-
 	protected static PlayerProgressManager Progress
 	{
 		get { return Inst<PlayerProgressManager>(); }
