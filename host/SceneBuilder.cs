@@ -204,7 +204,26 @@ public static class SceneBuilder
 		{
 			return Resources.FindObjectsOfTypeAll(type)[0];
 		}
-		return typeof(SceneBuilder).GetMethod("Child", BindingFlags.NonPublic | BindingFlags.Static).MakeGenericMethod(type).Invoke(null, new object[] { owner.transform, name });
+		return typeof(SceneBuilder).GetMethod("Child", BindingFlags.NonPublic | BindingFlags.Static).MakeGenericMethod(type).Invoke(null, new object[] { LabelParent(owner, name), name });
+	}
+
+	/// <summary>
+	/// A button's label (OkText beside OkButton or OkBtn) sits inside the button, so hiding the
+	/// button hides it.
+	/// </summary>
+	static Transform LabelParent(Component owner, string name)
+	{
+		string prefix = name.EndsWith("Text") ? name.Substring(0, name.Length - 4) : null;
+		foreach (string suffix in new[] { "Button", "Btn" })
+		{
+			FieldInfo f = prefix == null ? null : owner.GetType().GetField(prefix + suffix, BindingFlags.Instance | BindingFlags.Public | BindingFlags.IgnoreCase);
+			if (f != null && f.FieldType == typeof(Button))
+			{
+				if (!(Button)f.GetValue(owner)) f.SetValue(owner, Make(owner, typeof(Button), f.Name));
+				return ((Button)f.GetValue(owner)).transform;
+			}
+		}
+		return owner.transform;
 	}
 
 	static bool IsSingleton(Type type)
