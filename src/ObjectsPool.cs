@@ -29,7 +29,7 @@ public class ObjectsPool : Singleton<ObjectsPool>
 		else
 		{
 			GameObject go = (GameObject)Instantiate(pools.First(p => p.poolName == poolName).prefab, position, rotation);
-			po = go.GetComponent<PoolObject>() ?? go.AddComponent<PoolObject>();
+			po = go.AddComponent<PoolObject>();
 			po.poolName = poolName;
 		}
 		po.isPooled = false;

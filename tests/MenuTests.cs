@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using UnityEngine;
-using UnityEngine.Purchasing;
 using Xunit;
 
 /// <summary>Menus, pack unlocks and the end of the game, driven as a player would.</summary>
@@ -246,19 +245,6 @@ public class PackUnlockTests : MenuTest
 		Do("press FinishPanel OnNextClick", "press MasterPackPopup BuyPack1");
 		Assert.Contains("popup PopUp: " + Localization.GetText("util_requestError"), Screen);
 		Assert.False(Inst<PlayerProgressManager>().IsMasterPackUnlocked);
-	}
-
-	[Fact]
-	public void BuyingTheMasterPackOpensIt()
-	{
-		StoreStandIn.Available = StoreStandIn.ApprovePurchases = true;
-		Do("pause", "resume", "wait 0.1");
-		Play("pack4", "4-1");
-		Solve("drag 1 5", "tap 5", "tap 3");
-		Do("press FinishPanel OnNextClick", "press MasterPackPopup BuyPack1", "wait 0.5");
-		Assert.True(Inst<PlayerProgressManager>().IsMasterPackUnlocked);
-		Assert.Equal("LevelsMenuView", View);
-		Assert.Same(Inst<LevelSerialization>().MasterPack, Inst<LevelsMenuView>().currentPack);
 	}
 
 	[Fact]

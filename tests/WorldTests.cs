@@ -224,9 +224,8 @@ public class ServedConfigTests : WorldTest
 {
 	const string Served = "{\"RateLevels\":4,\"AdsFullscreenLevels\":[\"1-3\"]}";
 	HttpListener listener;
-	string savedUrl;
 
-	// The build's config URL is pointed at a local server for this start, and put back after.
+	// The build's config URL is pointed at a local server for this start.
 	protected override void BeforeStart(string folder)
 	{
 		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
@@ -244,7 +243,6 @@ public class ServedConfigTests : WorldTest
 			context.Response.Close();
 		}, null);
 		new GameObject("settings").AddComponent<BuildTypeSettings>();
-		savedUrl = BuildConfigurator.Instance.Common.ServerConfigUrl;
 		BuildConfigurator.Instance.Common.ServerConfigUrl = url + "config.json";
 		EngineLoop.Reset();
 	}
@@ -262,7 +260,6 @@ public class ServedConfigTests : WorldTest
 		}
 		finally
 		{
-			BuildConfigurator.Instance.Common.ServerConfigUrl = savedUrl;
 			listener.Close();
 		}
 	}
