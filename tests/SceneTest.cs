@@ -12,6 +12,8 @@ using Xunit;
 /// </summary>
 public abstract class SceneTest : IDisposable
 {
+	readonly string folder = Path.Combine(Path.GetTempPath(), "hexgame-test-" + Guid.NewGuid().ToString("N"));
+
 	protected SceneTest()
 	{
 		EngineLoop.Reset();
@@ -24,7 +26,6 @@ public abstract class SceneTest : IDisposable
 		typeof(BuildConfigurator).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		typeof(RecomendationPopup).GetField("serverConfigDO", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		BoardHex.draggingHex = null;
-		string folder = Path.Combine(Path.GetTempPath(), "hexgame-test-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(folder);
 		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", folder);
 		LocalNotifications.Scheduled.Clear();
@@ -68,5 +69,6 @@ public abstract class SceneTest : IDisposable
 	{
 		Assert.Empty(EngineLoop.Exceptions);
 		EngineLoop.Reset();
+		Directory.Delete(folder, true);
 	}
 }
