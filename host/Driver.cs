@@ -62,7 +62,8 @@ public static class Driver
 		string[] parts = target.Split(':');
 		Type type = typeof(ApplicationController).Assembly.GetType(parts[0]) ?? typeof(ApplicationController).Assembly.GetTypes().First(t => t.Name == parts[0]);
 		Component component = Resources.FindObjectsOfTypeAll(type).Cast<Component>()
-			.First(c => c.gameObject.activeInHierarchy && (parts.Length == 1 || c.name == parts[1] || c.GetComponentsInChildren<Text>().Any(t => t.text == parts[1])));
+			.FirstOrDefault(c => c.gameObject.activeInHierarchy && (parts.Length == 1 || c.name == parts[1] || c.GetComponentsInChildren<Text>().Any(t => t.text == parts[1])));
+		if (component == null) throw new ArgumentException("nothing active is " + target);
 		MethodInfo info = type.GetMethods().First(m => m.Name == method && m.GetParameters().Length == (arg == null ? 0 : 1));
 		object[] args = arg == null ? new object[0] : new[] { info.GetParameters()[0].ParameterType == typeof(int) ? (object)int.Parse(arg) : arg };
 		info.Invoke(component, args);

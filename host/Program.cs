@@ -36,7 +36,7 @@ public static class Program
 				}
 				catch (Exception e)
 				{
-					Console.WriteLine("ERROR " + (e.InnerException ?? e));
+					Console.WriteLine("ERROR " + (e is ArgumentException ? e.Message : (e.InnerException ?? e).ToString()));
 				}
 				Console.Write(Driver.Describe());
 				clock.Restart();
