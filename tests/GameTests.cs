@@ -19,22 +19,13 @@ public class GameTests : SceneTest
 	static void Open(string pack, string title)
 	{
 		Do("press PackView:" + pack + " ShowPack");
-		Resources.FindObjectsOfTypeAll<LevelView>().First(l => l.gameObject.activeInHierarchy && l.GetLevelItemInfo().title == title).PlayLevel();
+		Level(title).PlayLevel();
 	}
 
 	/// <summary>Pause, the pause panel's level list, then back to the packs menu.</summary>
 	static void LeaveToPacks()
 	{
 		Do("back", "press GamePausePanel GoToLevelListView", "back");
-	}
-
-	static void Restart()
-	{
-		Do("quit");
-		Assert.Empty(EngineLoop.Exceptions);
-		EngineLoop.Reset();
-		SceneBuilder.Build();
-		EngineLoop.Frame(Driver.FrameTime);
 	}
 
 	[Fact]

@@ -1,23 +1,11 @@
 using System;
-using System.Diagnostics;
 using System.Linq;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
 /// <summary>Menus, pack unlocks and the end of the game, driven as a player would.</summary>
 public abstract class MenuTest : SceneTest
 {
-	/// <summary>Quits and starts the program again on the same data folder.</summary>
-	protected static void Restart(Action configure = null)
-	{
-		Do("quit");
-		Assert.Empty(EngineLoop.Exceptions);
-		EngineLoop.Reset();
-		SceneBuilder.Build(configure);
-		EngineLoop.Frame(Driver.FrameTime);
-	}
-
 	/// <summary>Progress of an earlier session: these levels done, then the program restarted.</summary>
 	protected static void Done(params string[] titles)
 	{
@@ -27,11 +15,6 @@ public abstract class MenuTest : SceneTest
 	}
 
 	protected static readonly string[] AllButLast = { "1-1", "1-3", "1-4", "1-5", "1-31", "2-1", "2-2", "2-10", "2-31" };
-
-	protected static LevelView Level(string title)
-	{
-		return Resources.FindObjectsOfTypeAll<LevelView>().First(l => l.gameObject.activeInHierarchy && l.GetLevelItemInfo().title == title);
-	}
 
 	/// <summary>Opens a pack and taps the level's button (boss buttons have no number).</summary>
 	protected static void Play(string pack, string title)
@@ -184,25 +167,18 @@ public class LevelsMenuTests : MenuTest
 		Assert.True(granny.popup.gameObject.activeSelf);
 	}
 
-	// The config request fails here (no network) and the saved copy is used.
-	static void WaitForConfig()
-	{
-		bool loaded = false;
-		Inst<ServerConfig>().SubscribeForLoadData(() => loaded = true);
-		for (Stopwatch clock = Stopwatch.StartNew(); !loaded && clock.Elapsed.TotalSeconds < 15; Thread.Sleep(10)) EngineLoop.Frame(Driver.FrameTime);
-		Assert.Equal(1, Inst<ServerConfig>().Config.RateLevels);
-	}
-
 	[Fact]
 	public void RateRequestComesOnceAfterMoreBasicLevelsThanTheConfigSays()
 	{
 		PlayerPrefs.SetString("server_config", "{\"RateLevels\":1}");
 		Done("1-1");
-		WaitForConfig();
+		AwaitConfig();
+		Assert.Equal(1, Inst<ServerConfig>().Config.RateLevels);
 		Do("press MainMenu ShowPacks", "press PackView:pack1 ShowPack");
 		Assert.False(Shown<PopUp>());
 		Done("1-3");
-		WaitForConfig();
+		AwaitConfig();
+		Assert.Equal(1, Inst<ServerConfig>().Config.RateLevels);
 		Do("press MainMenu ShowPacks", "press PackView:pack1 ShowPack");
 		Assert.Contains("popup PopUp: " + Localization.GetText("common_rate_msg"), Screen);
 		Assert.True(Inst<ApplicationController>().IsGameRated);

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -57,6 +59,31 @@ public abstract class SceneTest : IDisposable
 	protected static T Inst<T>() where T : MonoBehaviour
 	{
 		return Singleton<T>.inst;
+	}
+
+	/// <summary>Quits and starts the program again on the same data folder.</summary>
+	protected static void Restart(Action configure = null)
+	{
+		Do("quit");
+		Assert.Empty(EngineLoop.Exceptions);
+		EngineLoop.Reset();
+		SceneBuilder.Build(configure);
+		EngineLoop.Frame(Driver.FrameTime);
+	}
+
+	/// <summary>The shown level button of that title (boss buttons show no number to press by).</summary>
+	protected static LevelView Level(string title)
+	{
+		return Resources.FindObjectsOfTypeAll<LevelView>().First(l => l.gameObject.activeInHierarchy && l.GetLevelItemInfo().title == title);
+	}
+
+	/// <summary>Runs frames until the server config's subscribers are told (the fetch fails here).</summary>
+	protected static void AwaitConfig()
+	{
+		bool told = false;
+		Inst<ServerConfig>().SubscribeForLoadData(() => told = true);
+		for (int i = 0; i < 600 && !told; i++) { Thread.Sleep(25); Do("wait 0.02"); }
+		Assert.True(told);
 	}
 
 	/// <summary>Plays level 1-1 from the main menu to its finish.</summary>

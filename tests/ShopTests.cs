@@ -205,11 +205,7 @@ public class AnalyticsTests : SceneTest
 		Assert.Null(valid);
 
 		// The next launch of the same install sends no registration.
-		Do("quit");
-		Assert.Empty(EngineLoop.Exceptions);
-		EngineLoop.Reset();
-		SceneBuilder.Build();
-		EngineLoop.Frame(Driver.FrameTime);
+		Restart();
 		Assert.False(Inst<BraviNor.ConsoleUtils>().IsFirstLaunch);
 		Assert.DoesNotContain(Http.Sent, r => r.Contains("reg_start"));
 	}

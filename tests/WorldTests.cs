@@ -20,15 +20,6 @@ public abstract class WorldTest : SceneTest
 		if (Rows != null) File.WriteAllText(Path.Combine(folder, "old_edition_rows.txt"), Rows);
 	}
 
-	/// <summary>Runs frames until the server config's subscribers are told (the fetch fails here).</summary>
-	protected static void AwaitConfig()
-	{
-		bool told = false;
-		Inst<ServerConfig>().SubscribeForLoadData(() => told = true);
-		for (int i = 0; i < 600 && !told; i++) { Thread.Sleep(25); Do("wait 0.02"); }
-		Assert.True(told);
-	}
-
 	protected static bool Tinted(int treasure)
 	{
 		return Inst<TreasuryView>().treasureImageTints[treasure - 1].gameObject.activeSelf;
