@@ -12,7 +12,6 @@ namespace UnityEngine.UI
         private CanvasRenderer canvasRenderer_;
 
         public Color color = Color.white;
-        public bool raycastTarget = true;
 
         public RectTransform rectTransform { get { return transform as RectTransform; } }
 

@@ -79,7 +79,7 @@ namespace UnityEngine
     public partial class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public bool loop, mute;
+        public bool loop;
         public float volume = 1f;
         bool paused;
         public bool isPlaying { get; private set; }
@@ -140,18 +140,9 @@ namespace UnityEngine
 
 namespace UnityEngine.Assertions
 {
-    public partial class AssertionException : Exception
-    {
-        public AssertionException(string message) : base(message) { }
-    }
-
+    // src/ only imports the namespace.
     public static partial class Assert
     {
-        public static void IsTrue(bool condition, string message = null) { if (!condition) throw new AssertionException("Value was False. " + message); }
-        public static void IsNotNull(object value, string message = null)
-        {
-            if (value == null || (value is Object o && !o)) throw new AssertionException("Value was Null. " + message);
-        }
     }
 }
 

@@ -171,7 +171,6 @@ namespace UnityEngine
             if (msgs.Start != null && EngineLoop.Call(this, msgs.Start) is IEnumerator e) StartCoroutine(e);
         }
 
-        public static void print(object message) => Debug.Log(message);
 
         public Coroutine StartCoroutine(IEnumerator routine) => StartCoroutine(routine, null);
 
@@ -198,7 +197,6 @@ namespace UnityEngine
         public void StopCoroutine(string methodName) => EngineLoop.StopCoroutines(this, c => c.methodName == methodName);
         public void StopCoroutine(IEnumerator routine) => EngineLoop.StopCoroutines(this, c => c.root == routine);
         public void StopCoroutine(Coroutine routine) => EngineLoop.StopCoroutines(this, c => c == routine);
-        public void StopAllCoroutines() => EngineLoop.StopCoroutines(this, null);
 
         public void Invoke(string methodName, float time) => EngineLoop.invokes.Add(new EngineLoop.Invocation { owner = this, method = methodName, due = Time.time + time });
         public void CancelInvoke() => EngineLoop.invokes.RemoveAll(i => i.owner == (object)this);

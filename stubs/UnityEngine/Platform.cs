@@ -16,7 +16,6 @@ namespace UnityEngine
     {
         public static RuntimePlatform platform =>
             OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
-        public static bool isEditor => false;
         public static int targetFrameRate { get; set; } = -1;
 
         public static string persistentDataPath
@@ -58,7 +57,6 @@ namespace UnityEngine
 
     public partial struct Touch
     {
-        public int fingerId;
         public Vector2 position, deltaPosition;
         public TouchPhase phase;
     }
@@ -73,11 +71,8 @@ namespace UnityEngine
 
         public static int touchCount => touching ? 1 : 0;
         public static Touch[] touches => touching ? new[] { touch } : new Touch[0];
-        public static Touch GetTouch(int index) => touches[index];
         public static Vector3 mousePosition => touch.position;
         public static bool GetMouseButtonDown(int button) => button == 0 && down;
-        public static bool GetMouseButton(int button) => button == 0 && touching && touch.phase != TouchPhase.Ended;
-        public static bool GetMouseButtonUp(int button) => button == 0 && up;
         public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
 
         // First call: phase Began (and mouse down) in the next frame; later calls: Moved when the position changed, else Stationary.
@@ -133,7 +128,6 @@ namespace UnityEngine
     {
         public static int width => 1080;
         public static int height => 1920;
-        public static float dpi => 420f;
         public static bool fullScreen { get; set; } = true;
     }
 
