@@ -56,23 +56,18 @@ namespace UnityEngine
 
     public partial class Shader : Object { }
 
+    // Nothing renders here, so the shader values go nowhere.
     public partial class Material : Object
     {
-        readonly Dictionary<string, object> values = new Dictionary<string, object>();
-
         public Material(Shader shader) { }
 
         public Material(Material source)
         {
-            if (source == null) return;
-            name = source.name;
-            values = new Dictionary<string, object>(source.values);
+            if (source != null) name = source.name;
         }
 
-        public void SetFloat(string property, float value) => values[property] = value;
-        public void SetColor(string property, Color value) => values[property] = value;
-        public float GetFloat(string property) => values.TryGetValue(property, out object v) && v is float f ? f : 0f;
-        public Color GetColor(string property) => values.TryGetValue(property, out object v) && v is Color c ? c : default(Color);
+        public void SetFloat(string property, float value) { }
+        public void SetColor(string property, Color value) { }
     }
 
     // Plays nothing; keeps the state a caller can read.
@@ -106,9 +101,10 @@ namespace UnityEngine
 
     public partial class Camera : Behaviour
     {
-        static Camera fallback;
+        static Camera screen;
 
-        public static Camera main => (Camera)Object.FindObjectOfType(typeof(Camera)) ?? fallback ?? (fallback = new Camera());
+        // The scene has no camera of its own: the main camera is the screen.
+        public static Camera main => screen ?? (screen = new Camera());
         public int pixelWidth => Screen.width;
         public int pixelHeight => Screen.height;
     }
@@ -151,7 +147,5 @@ namespace UnityEngine.SceneManagement
     // Scenes are built by the host in code, so there is nothing to load.
     public static partial class SceneManager
     {
-        public static void LoadScene(string sceneName) => Debug.LogWarning("SceneManager.LoadScene(\"" + sceneName + "\") is not possible here");
-        public static void LoadScene(int sceneBuildIndex) => Debug.LogWarning("SceneManager.LoadScene(" + sceneBuildIndex + ") is not possible here");
     }
 }

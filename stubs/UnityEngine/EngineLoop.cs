@@ -48,7 +48,7 @@ namespace UnityEngine
             coroutines.RemoveAll(c => c.done);
             List<KeyValuePair<Object, float>> due = destroys.FindAll(d => d.Value <= Time.time);
             destroys.RemoveAll(d => d.Value <= Time.time);
-            foreach (KeyValuePair<Object, float> d in due) DestroyNow(d.Key, true);
+            foreach (KeyValuePair<Object, float> d in due) DestroyNow(d.Key);
             Input.EndFrame();
         }
 
@@ -109,28 +109,27 @@ namespace UnityEngine
                 if (c.owner == (object)owner && (match == null || match(c))) c.done = true;
         }
 
-        internal static void DestroyNow(Object o, bool messages)
+        internal static void DestroyNow(Object o)
         {
             if (Object.Dead(o)) return;
             if (o is GameObject go)
             {
-                foreach (Transform child in go.transform.children.ToArray()) DestroyNow(child.gameObject, messages);
-                foreach (Component c in go.components.ToArray()) Kill(c, messages);
+                foreach (Transform child in go.transform.children.ToArray()) DestroyNow(child.gameObject);
+                foreach (Component c in go.components.ToArray()) Kill(c);
                 go.transform.parentT?.children.Remove(go.transform);
                 go.transform.parentT = null;
             }
             else if (o is Transform) { Debug.LogError("Destroying the transform component is not allowed."); return; }
-            else if (o is Component c) { Kill(c, messages); c.gameObject.components.Remove(c); }
+            else if (o is Component c) { Kill(c); c.gameObject.components.Remove(c); }
             o.destroyed = true;
         }
 
-        static void Kill(Component c, bool messages)
+        static void Kill(Component c)
         {
             if (c is MonoBehaviour b)
             {
                 StopCoroutines(b, null);
-                b.CancelInvoke();
-                if (messages && b.awoken && b.msgs.OnDestroy != null) Call(b, b.msgs.OnDestroy);
+                invokes.RemoveAll(i => i.owner == b);
             }
             c.destroyed = true;
         }
@@ -167,7 +166,6 @@ namespace UnityEngine
     public sealed partial class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
-        internal readonly IEnumerator root;
         internal readonly string methodName;
         internal bool done;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
@@ -178,7 +176,6 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
         {
             this.owner = owner;
-            root = routine;
             this.methodName = methodName;
             stack.Push(routine);
         }

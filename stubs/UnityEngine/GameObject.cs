@@ -12,8 +12,6 @@ namespace UnityEngine
         internal bool active = true;
         public Transform transform { get; }
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
@@ -97,12 +95,6 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public T GetComponentInChildren<T>(bool includeInactive = false)
-        {
-            T[] all = GetComponentsInChildren<T>(includeInactive);
-            return all.Length > 0 ? all[0] : default(T);
-        }
-
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             var list = new List<T>();
@@ -143,7 +135,6 @@ namespace UnityEngine
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public Component GetComponent(Type type) => gameObject.GetComponent(type);
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>(bool includeInactive = false) => gameObject.GetComponentInParent<T>(includeInactive);
     }
@@ -195,18 +186,14 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(string methodName) => EngineLoop.StopCoroutines(this, c => c.methodName == methodName);
-        public void StopCoroutine(IEnumerator routine) => EngineLoop.StopCoroutines(this, c => c.root == routine);
-        public void StopCoroutine(Coroutine routine) => EngineLoop.StopCoroutines(this, c => c == routine);
 
         public void Invoke(string methodName, float time) => EngineLoop.invokes.Add(new EngineLoop.Invocation { owner = this, method = methodName, due = Time.time + time });
-        public void CancelInvoke() => EngineLoop.invokes.RemoveAll(i => i.owner == (object)this);
-        public void CancelInvoke(string methodName) => EngineLoop.invokes.RemoveAll(i => i.owner == (object)this && i.method == methodName);
     }
 
     // The messages of one behaviour type, found by name, public or not, in the type and its bases.
     internal sealed class Msgs
     {
-        internal MethodInfo Awake, Start, Update, OnDestroy, OnApplicationPause, OnApplicationQuit;
+        internal MethodInfo Awake, Start, Update, OnApplicationPause, OnApplicationQuit;
         static readonly Dictionary<Type, Msgs> cache = new Dictionary<Type, Msgs>();
 
         internal static Msgs For(Type t)
@@ -214,7 +201,7 @@ namespace UnityEngine
             if (cache.TryGetValue(t, out Msgs m)) return m;
             return cache[t] = new Msgs
             {
-                Awake = Find(t, "Awake", 0), Start = Find(t, "Start", 0), Update = Find(t, "Update", 0), OnDestroy = Find(t, "OnDestroy", 0),
+                Awake = Find(t, "Awake", 0), Start = Find(t, "Start", 0), Update = Find(t, "Update", 0),
                 OnApplicationPause = Find(t, "OnApplicationPause", 1), OnApplicationQuit = Find(t, "OnApplicationQuit", 0),
             };
         }

@@ -20,14 +20,13 @@ namespace UnityEngine
         static Http() { EngineLoop.OnReset += Sent.Clear; }
         static readonly HttpClient client = new HttpClient(new HttpClientHandler { AutomaticDecompression = DecompressionMethods.All }) { Timeout = TimeSpan.FromSeconds(10) };
 
-        // Runs the request; done(code, body, error) is called on a worker thread when it ends.
-        internal static void Send(string method, string url, HttpContent content, IEnumerable<KeyValuePair<string, string>> headers, Action<long, string, string> done)
+        // Runs the request; done(body, error) is called on a worker thread when it ends.
+        internal static void Send(string method, string url, HttpContent content, IEnumerable<KeyValuePair<string, string>> headers, Action<string, string> done)
         {
             Sent.Add(method + " " + url + (content is FormUrlEncodedContent ? " " + content.ReadAsStringAsync().Result : ""));
             Console.WriteLine("HTTP " + Sent[Sent.Count - 1]);
             Task.Run(async () =>
             {
-                long code = 0;
                 string body = "", error = null;
                 try
                 {
@@ -38,15 +37,14 @@ namespace UnityEngine
                                 if (!msg.Headers.TryAddWithoutValidation(h.Key, h.Value)) content?.Headers.TryAddWithoutValidation(h.Key, h.Value);
                         using (HttpResponseMessage resp = await client.SendAsync(msg))
                         {
-                            code = (long)resp.StatusCode;
                             body = await resp.Content.ReadAsStringAsync();
-                            if (!resp.IsSuccessStatusCode) error = "HTTP/1.1 " + code + " " + resp.ReasonPhrase;
+                            if (!resp.IsSuccessStatusCode) error = "HTTP/1.1 " + (int)resp.StatusCode + " " + resp.ReasonPhrase;
                         }
                     }
                 }
                 catch (TaskCanceledException) { error = "Request timeout"; }
                 catch (Exception e) { error = "Cannot connect to destination host: " + e.Message; }
-                done(code, body, error);
+                done(body, error);
             });
         }
     }
@@ -68,7 +66,7 @@ namespace UnityEngine
         {
             this.url = url;
             HttpContent content = form != null ? new FormUrlEncodedContent(form.fields) : postData != null ? new ByteArrayContent(postData) : null;
-            Http.Send(content == null ? "GET" : "POST", url, content, headers, (code, body, err) => { text = body; error = err; done = true; });
+            Http.Send(content == null ? "GET" : "POST", url, content, headers, (body, err) => { text = body; error = err; done = true; });
         }
 
         public void Dispose() { }
@@ -85,7 +83,6 @@ namespace UnityEngine.Networking
 
     public partial class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        public UnityWebRequest webRequest { get; internal set; }
     }
 
     public partial class UnityWebRequest : IDisposable
@@ -99,7 +96,6 @@ namespace UnityEngine.Networking
         public bool useHttpContinue { get; set; } = true;
         public DownloadHandler downloadHandler { get; } = new DownloadHandler();
         public string error { get; private set; }
-        public long responseCode { get; private set; }
         public bool isDone => operation != null && operation.isDone;
 
         UnityWebRequest(string url, string method, HttpContent content)
@@ -117,10 +113,9 @@ namespace UnityEngine.Networking
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             if (operation != null) return operation;
-            operation = new UnityWebRequestAsyncOperation { webRequest = this };
-            Http.Send(method, url, content, headers, (code, body, err) =>
+            operation = new UnityWebRequestAsyncOperation();
+            Http.Send(method, url, content, headers, (body, err) =>
             {
-                responseCode = code;
                 downloadHandler.text = body;
                 error = err;
                 operation.done = true;

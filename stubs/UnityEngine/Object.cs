@@ -27,30 +27,12 @@ namespace UnityEngine
             if (!Dead(obj)) EngineLoop.destroys.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
         }
 
-        public static void DestroyImmediate(Object obj) => EngineLoop.DestroyNow(obj, true);
+        public static void DestroyImmediate(Object obj) => EngineLoop.DestroyNow(obj);
 
+        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, null);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Clone(original, position, rotation);
 
-        public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
-
-        public static Object FindObjectOfType(Type type)
-        {
-            foreach (GameObject go in EngineLoop.objects)
-            {
-                if (go.destroyed || !go.activeInHierarchy) continue;
-                if (type.IsInstanceOfType(go)) return go;
-                foreach (Component c in go.components)
-                    if (!c.destroyed && type.IsInstanceOfType(c)) return c;
-            }
-            return null;
-        }
-
-        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, false, null, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, false, null, null);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Clone(original, parent, worldPositionStays, null, null);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Clone(original, null, false, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Clone(original, parent, false, position, rotation);
-
-        static Object Clone(Object original, Transform parent, bool stays, Vector3? pos, Quaternion? rot)
+        static Object Clone(Object original, Vector3? pos, Quaternion? rot)
         {
             if (Dead(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject src = original as GameObject ?? (original as Component)?.gameObject;
@@ -69,20 +51,8 @@ namespace UnityEngine
                 CopyFields(c, kv.Value, c.GetType(), map);
             }
             go.name = src.name + "(Clone)";
-            Transform t = go.transform, st = src.transform;
-            if (pos != null)
-            {
-                if (parent != null) t.SetParent(parent, false);
-                t.position = pos.Value;
-                t.rotation = rot.Value;
-            }
-            else if (parent == null || stays)
-            {
-                t.position = st.position;
-                t.rotation = st.rotation;
-                if (parent != null) t.SetParent(parent, true);
-            }
-            else t.SetParent(parent, false);
+            go.transform.position = pos ?? src.transform.position;
+            go.transform.rotation = rot ?? src.transform.rotation;
             GameObject.Activate(go);
             return (Object)map[original];
         }

@@ -57,7 +57,7 @@ namespace UnityEngine
 
     public partial struct Touch
     {
-        public Vector2 position, deltaPosition;
+        public Vector2 position;
         public TouchPhase phase;
     }
 
@@ -65,7 +65,7 @@ namespace UnityEngine
     public static partial class Input
     {
         public static bool multiTouchEnabled { get; set; } = true;
-        static bool touching, down, up, releaseAfterFrame;
+        static bool touching, down, releaseAfterFrame;
         static Touch touch;
         static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
 
@@ -81,12 +81,11 @@ namespace UnityEngine
             if (!touching || touch.phase == TouchPhase.Ended)
             {
                 touching = down = true;
-                up = releaseAfterFrame = false;
+                releaseAfterFrame = false;
                 touch = new Touch { position = screenPos, phase = TouchPhase.Began };
                 return;
             }
             if (screenPos == touch.position) return;
-            touch.deltaPosition += screenPos - touch.position;
             touch.position = screenPos;
             if (touch.phase != TouchPhase.Began) touch.phase = TouchPhase.Moved;
         }
@@ -97,8 +96,6 @@ namespace UnityEngine
             if (!touching) return;
             if (touch.phase == TouchPhase.Began) { releaseAfterFrame = true; return; }
             touch.phase = TouchPhase.Ended;
-            touch.deltaPosition = Vector2.zero;
-            up = true;
         }
 
         public static void SimulateKeyDown(KeyCode key) => keysDown.Add(key);
@@ -108,10 +105,8 @@ namespace UnityEngine
             keysDown.Clear();
             down = false;
             if (touching && touch.phase == TouchPhase.Ended) touching = false;
-            up = false;
             if (!touching) return;
             touch.phase = TouchPhase.Stationary;
-            touch.deltaPosition = Vector2.zero;
             if (releaseAfterFrame) { releaseAfterFrame = false; SimulateRelease(); }
         }
 
@@ -154,17 +149,14 @@ namespace UnityEngine
                 data = new Dictionary<string, object>();
                 if (File.Exists(FilePath))
                     foreach (KeyValuePair<string, JToken> kv in JObject.Parse(File.ReadAllText(FilePath)))
-                        data[kv.Key] = kv.Value.Type == JTokenType.Integer ? (object)(int)kv.Value
-                            : kv.Value.Type == JTokenType.Float ? (float)kv.Value : (object)(string)kv.Value;
+                        data[kv.Key] = kv.Value.Type == JTokenType.Integer ? (object)(int)kv.Value : (string)kv.Value;
                 return data;
             }
         }
 
         public static int GetInt(string key, int defaultValue = 0) => Data.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => Data.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Data.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
         public static void SetInt(string key, int value) => Data[key] = value;
-        public static void SetFloat(string key, float value) => Data[key] = value;
         public static void SetString(string key, string value) => Data[key] = value ?? "";
         public static bool HasKey(string key) => Data.ContainsKey(key);
         public static void DeleteKey(string key) => Data.Remove(key);
