@@ -81,6 +81,8 @@ public static class SceneBuilder
 		Singleton<MainMenu>.inst.treasuryBtn = Child<Image>(Singleton<MainMenu>.inst.transform, "treasuryBtn");
 		Singleton<MainMenu>.inst.treasuryBtn.gameObject.AddComponent<Outline>();
 		Singleton<ShopView>.inst.giftImage = Child<Image>(Singleton<ShopView>.inst.transform, "giftImage");
+		Singleton<ShopView>.inst.offerImage = Child<Image>(Singleton<ShopView>.inst.transform, "offerImage");
+		Singleton<ShopView>.inst.offerTipText = Child<Text>(Singleton<ShopView>.inst.offerImage.transform, "offerTipText"); // the tip is on the offer
 		Singleton<ShopView>.inst.giftImage.gameObject.AddComponent<Outline>();
 
 		GameView game = Singleton<GameView>.inst;
