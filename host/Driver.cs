@@ -60,13 +60,28 @@ public static class Driver
 	public static void Press(string target, string method, string arg)
 	{
 		string[] parts = target.Split(':');
-		Type type = typeof(ApplicationController).Assembly.GetType(parts[0]) ?? typeof(ApplicationController).Assembly.GetTypes().First(t => t.Name == parts[0]);
+		Type type = typeof(ApplicationController).Assembly.GetType(parts[0]) ?? typeof(ApplicationController).Assembly.GetTypes().FirstOrDefault(t => t.Name == parts[0]);
+		if (type == null) throw new ArgumentException("no class " + parts[0]);
 		Component component = Resources.FindObjectsOfTypeAll(type).Cast<Component>()
-			.FirstOrDefault(c => c.gameObject.activeInHierarchy && (parts.Length == 1 || c.name == parts[1] || c.GetComponentsInChildren<Text>().Any(t => t.text == parts[1])));
+			.FirstOrDefault(c => c.gameObject.activeInHierarchy && (parts.Length == 1 || c.name == parts[1] || ShownTexts(c).Contains(parts[1])
+				|| c is LevelView && ((LevelView)c).GetLevelItemInfo() != null && ((LevelView)c).GetLevelItemInfo().title == parts[1]));
 		if (component == null) throw new ArgumentException("nothing active is " + target);
-		MethodInfo info = type.GetMethods().First(m => m.Name == method && m.GetParameters().Length == (arg == null ? 0 : 1));
-		object[] args = arg == null ? new object[0] : new[] { info.GetParameters()[0].ParameterType == typeof(int) ? (object)int.Parse(arg) : arg };
+		MethodInfo info = type.GetMethods().FirstOrDefault(m => m.Name == method && m.GetParameters().Length == (arg == null ? 0 : 1));
+		if (info == null) throw new ArgumentException(type.Name + " has no method " + method + (arg == null ? "()" : "(argument)"));
+		object[] args = arg == null ? new object[0] : new[] { Value(arg, info.GetParameters()[0].ParameterType) };
 		info.Invoke(component, args);
+	}
+
+	/// <summary>A typed word as a value of the given type: an enum member's name, a bool, a number or a string.</summary>
+	public static object Value(string text, Type type)
+	{
+		return type.IsEnum ? Enum.Parse(type, text, true) : Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+	}
+
+	/// <summary>The texts a component shows, as Describe prints them.</summary>
+	static IEnumerable<string> ShownTexts(Component c)
+	{
+		return c.GetComponentsInChildren<Text>().Where(t => t.enabled && !string.IsNullOrEmpty(t.text)).Select(t => t.text.Replace("\n", " "));
 	}
 
 	public static BoardCell Cell(int index)
@@ -96,7 +111,7 @@ public static class Driver
 	}
 
 	/// <summary>
-	/// The current view, each open popup with the texts shown in them, the board while the game
+	/// The current view, each open popup with the texts and buttons shown in them, the board while the game
 	/// view is shown, and the URLs opened.
 	/// </summary>
 	public static string Describe()
@@ -106,8 +121,10 @@ public static class Driver
 		sb.AppendLine("VIEW " + (view == null ? "none" : view.GetType().Name));
 		foreach (MonoBehaviour shown in Resources.FindObjectsOfTypeAll<MonoBehaviour>().Where(m => (m is IView || m is IPopup) && m.gameObject.activeInHierarchy))
 		{
-			string texts = string.Join(" | ", shown.GetComponentsInChildren<Text>().Where(t => t.enabled && !string.IsNullOrEmpty(t.text)).Select(t => t.text.Replace("\n", " ")));
+			string texts = string.Join(" | ", ShownTexts(shown));
 			sb.AppendLine((shown is IView ? "  view " : "  popup ") + shown.GetType().Name + ": " + texts);
+			string buttons = string.Join(" ", shown.GetComponentsInChildren<RectTransform>().Select(r => r.name).Where(n => n.EndsWith("Btn") || n.EndsWith("Button")));
+			if (buttons.Length > 0) sb.AppendLine("    buttons: " + buttons);
 		}
 		if (view is GameView)
 		{

@@ -136,7 +136,7 @@ public class LevelsMenuTests : MenuTest
 		Assert.True(Level("1-31").levelBossClosedImage.enabled);
 		Assert.False(Level("1-31").levelClosedImage.enabled);
 		Assert.Equal(Inst<TreasuryController>().FindTreasureForLevel("1-31").GetTreasureSprite(false), Level("1-31").background.sprite);
-		Do("press LevelView:5 PlayLevel");
+		Do("press LevelView:1-5 PlayLevel");
 		Assert.Equal("LevelsMenuView", View);
 		Do("press LevelsMenuView ToShop");
 		Assert.Equal("ShopView", View);
