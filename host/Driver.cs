@@ -24,9 +24,14 @@ public static class Driver
 		}
 	}
 
+	public static string[] Words(string line)
+	{
+		return line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+	}
+
 	public static void Execute(string line)
 	{
-		string[] words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+		string[] words = Words(line);
 		if (words.Length == 0) return;
 		switch (words[0])
 		{
@@ -48,7 +53,7 @@ public static class Driver
 		EngineLoop.Frame(FrameTime);
 	}
 
-	static float Number(string text)
+	public static float Number(string text)
 	{
 		return float.Parse(text, CultureInfo.InvariantCulture);
 	}
@@ -64,7 +69,7 @@ public static class Driver
 		if (type == null) throw new ArgumentException("no class " + parts[0]);
 		Component component = Resources.FindObjectsOfTypeAll(type).Cast<Component>()
 			.FirstOrDefault(c => c.gameObject.activeInHierarchy && (parts.Length == 1 || c.name == parts[1] || ShownTexts(c).Contains(parts[1])
-				|| c is LevelView && ((LevelView)c).GetLevelItemInfo() != null && ((LevelView)c).GetLevelItemInfo().title == parts[1]));
+				|| c is LevelView level && level.GetLevelItemInfo()?.title == parts[1]));
 		if (component == null) throw new ArgumentException("nothing active is " + target);
 		MethodInfo info = type.GetMethods().FirstOrDefault(m => m.Name == method && m.GetParameters().Length == (arg == null ? 0 : 1));
 		if (info == null) throw new ArgumentException(type.Name + " has no method " + method + (arg == null ? "()" : "(argument)"));

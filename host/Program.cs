@@ -78,10 +78,10 @@ public static class Program
 				Console.WriteLine("> " + command);
 				try
 				{
-					string[] words = command.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+					string[] words = Driver.Words(command);
 					if (words.Length == 2 && words[0] == "wait")
 					{
-						waitSeconds = double.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture);
+						waitSeconds = Driver.Number(words[1]);
 						waiting.Start();
 						continue;
 					}

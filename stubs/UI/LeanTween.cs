@@ -89,22 +89,16 @@ public partial class LeanTween
             }
             bool ended;
             try { ended = t.Step(Time.deltaTime); }
-            catch (Exception e) { Report(e); ended = true; }
+            catch (Exception e) { EngineLoop.Report(e); ended = true; }
             if (!ended)
                 continue;
             Drop(t);
             if (t.onComplete != null)
             {
                 try { t.onComplete(); }
-                catch (Exception e) { Report(e); }
+                catch (Exception e) { EngineLoop.Report(e); }
             }
         }
-    }
-
-    private static void Report(Exception e)
-    {
-        Debug.LogException(e);
-        EngineLoop.Exceptions.Add(e);
     }
 
     private static void Drop(LTDescr t)
