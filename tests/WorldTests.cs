@@ -1,10 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -214,28 +210,15 @@ public class NoTransferTests : WorldTest
 public class ServedConfigTests : WorldTest
 {
 	const string Served = "{\"RateLevels\":4,\"AdsFullscreenLevels\":[\"1-3\"]}";
-	HttpListener listener;
 
-	// The build's config URL is pointed at a local server for this start.
+	// The servers' folder holds the build's config file for this start.
 	protected override void BeforeStart(string folder)
 	{
-		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-		probe.Stop();
-		listener = new HttpListener();
-		listener.Prefixes.Add(url);
-		listener.Start();
-		listener.BeginGetContext(r =>
-		{
-			HttpListenerContext context = listener.EndGetContext(r);
-			byte[] body = Encoding.UTF8.GetBytes(Served);
-			context.Response.OutputStream.Write(body, 0, body.Length);
-			context.Response.Close();
-		}, null);
-		new GameObject("settings").AddComponent<BuildTypeSettings>();
-		BuildConfigurator.Instance.Common.ServerConfigUrl = url + "config.json";
-		EngineLoop.Reset();
+		string served = Path.Combine(folder, "served");
+		string file = Path.Combine(served, "studio.example/services/projects/hex.nd/data/v140/config/gp/config.json");
+		Directory.CreateDirectory(Path.GetDirectoryName(file));
+		File.WriteAllText(file, Served);
+		Environment.SetEnvironmentVariable("SERVED_FILES_PATH", served);
 	}
 
 	[Fact]
@@ -251,7 +234,7 @@ public class ServedConfigTests : WorldTest
 		}
 		finally
 		{
-			listener.Close();
+			Environment.SetEnvironmentVariable("SERVED_FILES_PATH", null);
 		}
 	}
 }

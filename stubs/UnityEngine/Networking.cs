@@ -1,6 +1,8 @@
 // Stand-in for the UnityEngine engine's web requests (WWW, WWWForm, UnityWebRequest; not the engine itself): real HTTP through one shared HttpClient, run as tasks so the frame loop never waits.
+// When SERVED_FILES_PATH names a folder, that folder stands in for the game's servers: a request to https://HOST/PATH?QUERY is answered with the text of the file HOST/PATH under it, or with 404 if there is none.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -25,10 +27,18 @@ namespace UnityEngine
         {
             Sent.Add(method + " " + url + (content is FormUrlEncodedContent ? " " + content.ReadAsStringAsync().Result : ""));
             Console.WriteLine("HTTP " + Sent[Sent.Count - 1]);
+            string served = Environment.GetEnvironmentVariable("SERVED_FILES_PATH");
             Task.Run(async () =>
             {
                 string body = "", error = null;
-                try
+                if (Directory.Exists(served))
+                {
+                    var uri = new Uri(url);
+                    string file = Path.Combine(served, uri.Host, Uri.UnescapeDataString(uri.AbsolutePath).TrimStart('/'));
+                    if (File.Exists(file)) body = File.ReadAllText(file);
+                    else error = "HTTP/1.1 404 Not Found";
+                }
+                else try
                 {
                     using (var msg = new HttpRequestMessage(new HttpMethod(method), url) { Content = content })
                     {
