@@ -81,6 +81,8 @@ public class EducationPanel : MonoBehaviour, IOverlay, IPopup
     private void ResetEducationState()
     {
         fingerImage.enabled = false;
+        // Full colour alpha, which the fading tutorials set to 0, so CrossFadeAlpha can show it.
+        fingerImage.color = Color.white;
         fingerImage.sprite = fingerNormalSprite;
         fingerImage.SetNativeSize();
         fingerImage.rectTransform.rotation = Quaternion.Euler(0, 0, 0);
@@ -170,6 +172,7 @@ public class EducationPanel : MonoBehaviour, IOverlay, IPopup
                 Destroy(educHex.gameObject);
 
             LeanTween.cancelAll();
+            onHide = null;
         };
     }
 
@@ -229,6 +232,7 @@ public class EducationPanel : MonoBehaviour, IOverlay, IPopup
                 Destroy(educHex.gameObject);
 
             LeanTween.cancelAll();
+            onHide = null;
         };
     }
 

@@ -161,12 +161,11 @@ public class GrannyController : Singleton<GrannyController>
     public void TransferedProgressCorrection()
     {
         PackInfo pack = Singleton<LevelSerialization>.inst.BasicPack;
-        // The upper bound here is levels.Count, not Count-1, so one past the last index can be
-        // stored.
-        PlayerPrefs.SetInt("granny_progress_lev_" + pack.packId, Mathf.Clamp(Singleton<PlayerProgressManager>.inst.LevelsCompletedInPack(pack).Count + UnityEngine.Random.Range(-3, 4), 0, pack.levels.Count));
+        // Progress is a level index, so the upper bound is Count-1, as in SetInitialGrannyLev.
+        PlayerPrefs.SetInt("granny_progress_lev_" + pack.packId, Mathf.Clamp(Singleton<PlayerProgressManager>.inst.LevelsCompletedInPack(pack).Count + UnityEngine.Random.Range(-3, 4), 0, pack.levels.Count - 1));
         pack = Singleton<LevelSerialization>.inst.AdvancedPack;
-        PlayerPrefs.SetInt("granny_progress_lev_" + pack.packId, Mathf.Clamp(Singleton<PlayerProgressManager>.inst.LevelsCompletedInPack(pack).Count + UnityEngine.Random.Range(-2, 3), 0, pack.levels.Count));
+        PlayerPrefs.SetInt("granny_progress_lev_" + pack.packId, Mathf.Clamp(Singleton<PlayerProgressManager>.inst.LevelsCompletedInPack(pack).Count + UnityEngine.Random.Range(-2, 3), 0, pack.levels.Count - 1));
         pack = Singleton<LevelSerialization>.inst.MasterPack;
-        PlayerPrefs.SetInt("granny_progress_lev_" + pack.packId, Mathf.Clamp(Singleton<PlayerProgressManager>.inst.LevelsCompletedInPack(pack).Count + UnityEngine.Random.Range(-1, 2), 0, pack.levels.Count));
+        PlayerPrefs.SetInt("granny_progress_lev_" + pack.packId, Mathf.Clamp(Singleton<PlayerProgressManager>.inst.LevelsCompletedInPack(pack).Count + UnityEngine.Random.Range(-1, 2), 0, pack.levels.Count - 1));
     }
 }

@@ -17,8 +17,9 @@ public class LevelListItemInfo
 	{
 		try
 		{
-			// Drops the first letter, so "N12" gives 12. Any name that fails to parse gives 0.
-			return int.Parse(fileName.Remove(0, 1));
+			// Drops the pack's letter, or the two of "MD", so "N12" gives 12 and "MD1" gives 1. Any
+			// name that fails to parse gives 0.
+			return int.Parse(fileName.Remove(0, fileName.StartsWith("MD") ? 2 : 1));
 		}
 		catch (Exception)
 		{

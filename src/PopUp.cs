@@ -117,10 +117,12 @@ public class PopUp : Singleton<PopUp>, IPopup
         // The wait mode has no buttons and no callbacks; the caller must close it, and Back does
         // nothing in this mode.
         messageText.text = Singleton<Localization>.inst ["util_pleaseWait"];
+        OnOK = null;
+        OnCancel = null;
         mode = PopUpMode.Wait;
 
         backButton.onClick.RemoveAllListeners ();
-        backButton.onClick.AddListener (Close);
+        backButton.onClick.AddListener (Back);
     }
 
     public void OkPress()

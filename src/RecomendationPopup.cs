@@ -32,10 +32,10 @@ public class RecomendationPopup : Singleton<RecomendationPopup>, IPopup
 	
 	private void LoadInfo()
 	{
-		string currentLoc = "";
-		// Find returns null when no entry matches, and reading text from it throws. The English
-		// entry is tried only when a matching entry has null text.
-		var description = serverConfigDO.RecomendationDesc.Find(x => x.loc == currentLoc).text;
+		string currentLoc = "ch";
+		// The entry of the game's language (Localization loads "ch"); the English entry is used
+		// when there is none or its text is null.
+		var description = serverConfigDO.RecomendationDesc.Find(x => x.loc == currentLoc)?.text;
 		bannerText.font = ApplicationController.inst.ActualFont;
 		if (description != null)
 		{
@@ -43,7 +43,7 @@ public class RecomendationPopup : Singleton<RecomendationPopup>, IPopup
 		}
 		else
 		{
-			bannerText.text = serverConfigDO.RecomendationDesc.Find(x => x.loc == "en").text;
+			bannerText.text = serverConfigDO.RecomendationDesc.Find(x => x.loc == "en")?.text;
 		}
 		
 		currentOpenURL = serverConfigDO.RecomendationLink;

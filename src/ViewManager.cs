@@ -90,7 +90,7 @@ public class ViewManager : Singleton<ViewManager>
     }
 
     /// <summary>
-    /// The back key goes to the tracked popup first. With no popup, a null CurrentView would throw.
+    /// The back key goes to the tracked popup first. With no popup and no view shown, it does nothing.
     /// </summary>
     private void PerformBack()
     {
@@ -98,7 +98,7 @@ public class ViewManager : Singleton<ViewManager>
         {
             CurrentPopup.Back();
         }
-        else
+        else if (CurrentView != null)
         {
             CurrentView.Back();
         }

@@ -171,6 +171,26 @@ public class GameTests : SceneTest
 	}
 
 	[Fact]
+	public void AClosedTutorialLeavesTheNextFingerVisibleAndLaterLevelsTweensRunning()
+	{
+		Inst<BuildTypeSettings>().LevelsUnlocked = true;
+		Do("press MainMenu ShowPacks");
+		Open("pack2", "2-1");
+		Do("wait 3.5", "touch 10 10", "release");
+		LeaveToPacks();
+		Open("pack1", "1-1");
+		Do("wait 16");
+		Assert.Equal(1f, Game.educationPanel.fingerImage.color.a);
+		Do("touch 10 10", "release");
+		bool ran = false;
+		LeanTween.delayedCall(1, () => ran = true);
+		LeaveToPacks();
+		Open("pack3", "3-1");
+		Do("wait 1.5");
+		Assert.True(ran);
+	}
+
+	[Fact]
 	public void ABossLevelIntroducesItsTreasureCountsItsOwnHintsAndAwardsTheTreasure()
 	{
 		Inst<PlayerProgressManager>().CompleteLevelsBatch(Inst<LevelSerialization>().BasicPack, 4);

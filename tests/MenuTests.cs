@@ -85,6 +85,10 @@ public class MainMenuTests : MenuTest
 		Assert.False(EngineLoop.QuitRequested);
 		Do("back");
 		Assert.True(EngineLoop.QuitRequested);
+		// With no view left shown, the back key does nothing.
+		Inst<ViewManager>().ShowView(null);
+		Do("back");
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 }
 

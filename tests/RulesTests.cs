@@ -48,6 +48,7 @@ public class DataRulesTests : SceneTest
 		LevelSerialization levels = Inst<LevelSerialization>();
 		Assert.Equal(12, new LevelListItemInfo { fileName = "N12" }.GetLevelNum());
 		Assert.Equal(0, new LevelListItemInfo { fileName = "N" }.GetLevelNum());
+		Assert.Equal(1, new LevelListItemInfo { fileName = "MD1" }.GetLevelNum());
 		Assert.Equal("M", new LevelListItemInfo { fileName = "MD1" }.GetLevelLetter());
 		Assert.Same(levels.MasterDemoPack, new LevelListItemInfo { fileName = "MD1" }.GetPack());
 		Assert.Same(levels.MasterPack, new LevelListItemInfo { fileName = "M2" }.GetPack());

@@ -111,6 +111,8 @@ public class CircleTests : WorldTest
 
 public class SettingsTests : WorldTest
 {
+	protected override string Prefs { get { return "{\"boss_hints_left_N31\":0}"; } }
+
 	[Fact]
 	public void TogglesRateResetAndCreditsDoWhatTheySay()
 	{
@@ -126,6 +128,7 @@ public class SettingsTests : WorldTest
 		Assert.Contains(Localization.GetText("settings_resetGame_sync"), Screen);
 		Do("press PopUp CancelPress");
 		Assert.Equal(new[] { "completed=0;hints=8" }, CloudSave.Sent);
+		Assert.False(PlayerPrefs.HasKey("boss_hints_left_N31"));
 		Do("press SettingsMenuView ShowAuthors", "press AuthorsView MailTo");
 		Assert.Contains("URL mailto:support@studio.example?subject=" + Uri.EscapeDataString(Localization.GetText("mail_subject")), Screen);
 		Do("press AuthorsView UnlockGranny", "wait 1.5");
@@ -177,6 +180,13 @@ public class TransferTests : WorldTest
 		Assert.True(progress.IsMasterPackUnlocked);
 		Do("press MainMenu ShowPacks");
 		Assert.Contains("2/5 | " + Inst<LevelSerialization>().GetPackName("pack2") + " | 1/5", Screen);
+		// With the whole pack done, granny stays on its last level whatever the random offset.
+		progress.CompleteLevelsBatch(Inst<LevelSerialization>().BasicPack, 5);
+		for (int i = 0; i < 20; i++)
+		{
+			Inst<GrannyController>().TransferedProgressCorrection();
+			Assert.InRange(PlayerPrefs.GetInt("granny_progress_lev_pack1"), 2, 4);
+		}
 	}
 }
 
@@ -260,7 +270,7 @@ public class TestWindowTests : WorldTest
 
 public class PopupTests : WorldTest
 {
-	protected override string Prefs { get { return "{\"server_config\":\"{\\\"RecomendationEnabled\\\":true,\\\"RecomendationId\\\":\\\"r1\\\",\\\"RecomendationLink\\\":\\\"https://jones.example\\\",\\\"RecomendationDesc\\\":[{\\\"loc\\\":\\\"\\\",\\\"text\\\":\\\"Play Jones\\\"}]}\"}"; } }
+	protected override string Prefs { get { return "{\"server_config\":\"{\\\"RecomendationEnabled\\\":true,\\\"RecomendationId\\\":\\\"r1\\\",\\\"RecomendationLink\\\":\\\"https://jones.example\\\",\\\"RecomendationDesc\\\":[{\\\"loc\\\":\\\"en\\\",\\\"text\\\":\\\"Play Jones\\\"},{\\\"loc\\\":\\\"ch\\\",\\\"text\\\":\\\"玩琼斯\\\"}]}\"}"; } }
 
 	[Fact]
 	public void MessagePopupModesTextEntryAndTheBannerOfTheServerConfig()
@@ -271,11 +281,14 @@ public class PopupTests : WorldTest
 		Do("back");
 		popup.PopupInfo("Done", () => said += "+info");
 		Do("back");
+		popup.Popup("Again?", null, () => said += "+stale");
 		popup.PopupWait();
 		Do("back");
+		popup.backButton.onClick.Invoke();
 		Assert.Equal("cancel+info", said);
 		Assert.Contains("popup PopUp: " + Localization.GetText("util_pleaseWait"), Screen);
 		popup.Close();
+		Assert.Equal("cancel+info", said);
 		Inst<InputPopUp>().Popup("Name?", "abc", s => said = s, () => said = "none");
 		Inst<InputPopUp>().input.text = "jo";
 		Do("press InputPopUp OnTextChanged", "press InputPopUp OkPress");
@@ -285,7 +298,7 @@ public class PopupTests : WorldTest
 		Assert.Equal("none", said);
 		AwaitConfig();
 		Assert.True(Inst<RecomendationPopup>().ShowPopup(() => said = "banner closed"));
-		Assert.Contains("Play Jones", Screen);
+		Assert.Contains("玩琼斯", Screen);
 		Do("press RecomendationPopup OpenGameUrl");
 		Assert.Contains("URL https://jones.example", Screen);
 		Assert.Equal("banner closed", said);
