@@ -66,7 +66,7 @@ public class AudioController: Singleton<AudioController>
 				soundSource.PlayOneShot(clip);
 
 		}else
-			Debug.LogError("HEXUS, Audio clip not found " + name);
+			Debug.LogError("HEXUS, Audio clip not found " + sound);
 	}
 
     public void StartMusic()

@@ -143,6 +143,7 @@ public class HexInfo
     {
         if (hi == null) return false;
         if (hi.lineColors == null) return lineColors == null || lineColors.Count == 0;
+        if (lineColors == null) return hi.lineColors.Count == 0;
         // Compares raw lineColors keys, so the current rotation is ignored. Hexes of differing
         // rotationType never match.
         if (hi.rotationType != rotationType) return false;

@@ -79,7 +79,7 @@ public class InputPopUp : Singleton<InputPopUp>, IPopup
         onCancel = null;
         if (isOk && cacheOnOK != null) {
             cacheOnOK (input.text);
-        } else if (cacheOnCancel != null) {
+        } else if (!isOk && cacheOnCancel != null) {
             cacheOnCancel ();
         }
     }

@@ -33,9 +33,8 @@ public class RubDetector : MonoBehaviour
 				if (flag && !touched)
 				{
 					touchesCount++;
-					// With 5, the fifth entry fires. The count is not reset here, so each later
-					// entry during the same touch fires again.
-					if (touchesCount >= RubsCountForTrigger)
+					// With 5, the fifth entry fires, once until every finger is lifted.
+					if (touchesCount == RubsCountForTrigger)
 					{
 						if (OnRubTriggered != null)
 						{

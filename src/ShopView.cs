@@ -121,9 +121,9 @@ public class ShopView : Singleton<ShopView>, IView
     }
 
     /// <summary>
-    /// Each call starts another AnimateOfferBtn coroutine while the offer is active. Calls to Show,
-    /// Refill and purchases can therefore stack pulse loops. The outline fade tween is created only
-    /// once and kept alive with SetAutoKill(false).
+    /// Each call restarts the AnimateOfferBtn coroutine while the offer is active, so calls to Show,
+    /// Refill and purchases keep one pulse loop. The outline fade tween is created only once and
+    /// kept alive with SetAutoKill(false).
     /// </summary>
     public void OnShow()
     {
@@ -133,13 +133,14 @@ public class ShopView : Singleton<ShopView>, IView
         bool offerActive = Singleton<OffersController>.inst.ShowOffer();
 
         offerImage.gameObject.SetActive(offerActive);
-        // The video image is tied to the offer state here. UpdateVideoHintState, called earlier,
-        // may already have hidden it when ads are disabled, and this line can show it again.
-        videoImage.gameObject.SetActive(offerActive);
+        // The video image shows with the offer, but stays hidden, as UpdateVideoHintState left it,
+        // when video hints are disabled.
+        videoImage.gameObject.SetActive(offerActive && BuildConfigurator.Instance.Ads.HintForVideoEnabled);
 
         if (offerImage.gameObject.activeSelf)
         {
-            StartCoroutine(AnimateOfferBtn());
+            StopCoroutine("AnimateOfferBtn");
+            StartCoroutine("AnimateOfferBtn");
             if (outlineTweener == null)
             {
                 Outline outline = giftImage.GetComponent<Outline>();
