@@ -201,11 +201,11 @@ public class GameBoard : Singleton<GameBoard> {
         }
     }
 
-    BoardCell CreateCellSocket (int col, int cel, int side, float rotation) {
+    BoardCell CreateCellSocket (int col, int row, int side, float rotation) {
 
         BoardCell cell = Instantiate (CellSocketPrefab).GetComponent<BoardCell> ();
 
-        cell.cellRow = cel;
+        cell.cellRow = row;
         cell.cellColumn = col;
         cell.background.rectTransform.SetParent (cellsContainer.transform);
         cell.background.rectTransform.localScale = Vector3.one;
@@ -224,7 +224,7 @@ public class GameBoard : Singleton<GameBoard> {
         cell.background.rectTransform.localScale = Vector3.one;
         // Shorter columns are shifted up by half a cell per missing cell so each column is centred
         // vertically.
-        cell.background.rectTransform.anchoredPosition = startAnchoredPos + new Vector2 (cellWidth * col * 0.75f, cellHeight * cel + cellHeight * (boardWidth - GetColumnHeigth (col, side) / 2f));
+        cell.background.rectTransform.anchoredPosition = startAnchoredPos + new Vector2 (cellWidth * col * 0.75f, cellHeight * row + cellHeight * (boardWidth - GetColumnHeigth (col, side) / 2f));
 
         cell.boardHex.SetRotation (rotation);
 

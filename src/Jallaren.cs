@@ -57,8 +57,8 @@ public class Jallaren : MonoBehaviour
             currentActivity.Call("MJ_initUmeng", umengKey, umengAndroidChannel);
             for (int i = 0; i < appidArray.Length; i++)
             {
-                String appidstr = appidArray[i].ToString();
-                String rewardidstr = rewardIdArray[i].ToString();
+                String appidstr = appidArray[i];
+                String rewardidstr = rewardIdArray[i];
                 currentActivity.Call("MJ_InitAd", appidstr, rewardidstr, i);
             }
 

@@ -116,7 +116,7 @@ public class LevelSerialization : Singleton<LevelSerialization>
 	{
 		foreach (PackInfo pack in Packs)
 		{
-			LevelListItemInfo levelListItemInfo = pack.levels.Find((LevelListItemInfo l) => l.title == title);
+			LevelListItemInfo levelListItemInfo = pack.levels.Find(l => l.title == title);
 			if (levelListItemInfo != null)
 			{
 				return levelListItemInfo.fileName;
@@ -130,7 +130,7 @@ public class LevelSerialization : Singleton<LevelSerialization>
 	{
 		foreach (PackInfo pack in Packs)
 		{
-			LevelListItemInfo levelListItemInfo = pack.levels.Find((LevelListItemInfo l) => l.fileName == fileName);
+			LevelListItemInfo levelListItemInfo = pack.levels.Find(l => l.fileName == fileName);
 			if (levelListItemInfo != null)
 			{
 				return levelListItemInfo.title;
@@ -174,7 +174,7 @@ public class LevelSerialization : Singleton<LevelSerialization>
 
     public PackInfo FindPackById(string packId)
 	{
-		return Packs.FirstOrDefault((PackInfo p) => p.packId == packId);
+		return Packs.FirstOrDefault(p => p.packId == packId);
 	}
 
 	public bool IsPackLocked(string packId)

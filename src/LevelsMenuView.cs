@@ -89,7 +89,7 @@ public class LevelsMenuView : Singleton<LevelsMenuView>, IView
         // A cell is a fifth of the view width, and its height is width divided by koef; at 500
         // wide that gives 100 by about 87.7.
         width = Singleton<LevelsMenuView>.inst.GetComponent<Image>().rectTransform.rect.width / 5;
-        height = (float)(width / koef);
+        height = width / koef;
         // Content height is one cell per three levels plus three spare rows; 40 levels give 13 + 3
         // = 16 rows.
         contentHolder.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, (height * Mathf.Floor(levelsModel.Count / 3f)) + 3f * height);

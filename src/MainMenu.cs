@@ -23,7 +23,7 @@ public class MainMenu : Singleton<MainMenu>, IView
 
     void Start() {
         // On wider screens, above 0.7 width to height, the play button is shrunk to 80%.
-        if ((float)Screen.width / (float)Screen.height > 0.7f) {
+        if ((float)Screen.width / Screen.height > 0.7f) {
             playBtn.rectTransform.sizeDelta *= 0.8f;
         }
     }

@@ -25,12 +25,12 @@ public class RubDetector : MonoBehaviour
 		if (rubInProgress)
 		{
 			Touch touch = Input.touches[0];
-			bool flag = RectTransformUtility.RectangleContainsScreenPoint(rubZone, touch.position);
+			bool inside = RectTransformUtility.RectangleContainsScreenPoint(rubZone, touch.position);
 			// Acts only when the inside/outside state changes; a touch that starts inside counts
 			// as one entry.
-			if ((flag && !touched) || (!flag && touched))
+			if ((inside && !touched) || (!inside && touched))
 			{
-				if (flag && !touched)
+				if (inside && !touched)
 				{
 					touchesCount++;
 					// With 5, the fifth entry fires, once until every finger is lifted.
@@ -43,7 +43,7 @@ public class RubDetector : MonoBehaviour
 						rubInProgress = false;
 					}
 				}
-				touched = flag;
+				touched = inside;
 			}
 		}
 		else

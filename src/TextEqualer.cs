@@ -22,8 +22,7 @@ public class TextEqualer : MonoBehaviour
 
 	private IEnumerator InternalEqualTexts()
 	{
-		Text[] texts = Texts;
-		foreach (Text text in texts)
+		foreach (Text text in Texts)
 		{
 			text.resizeTextForBestFit = true;
 		}
@@ -31,32 +30,30 @@ public class TextEqualer : MonoBehaviour
 		yield return new WaitForEndOfFrame();
 		int fontSize = int.MaxValue;
 		int minSize = int.MaxValue;
-		texts = Texts;
-		foreach (Text text2 in texts)
+		foreach (Text text in Texts)
 		{
 			// A size of 0 means that label produced no best-fit result, so it is ignored.
-			if (text2.cachedTextGenerator.fontSizeUsedForBestFit != 0 && text2.cachedTextGenerator.fontSizeUsedForBestFit < fontSize)
+			if (text.cachedTextGenerator.fontSizeUsedForBestFit != 0 && text.cachedTextGenerator.fontSizeUsedForBestFit < fontSize)
 			{
-				fontSize = text2.cachedTextGenerator.fontSizeUsedForBestFit;
+				fontSize = text.cachedTextGenerator.fontSizeUsedForBestFit;
 			}
-			if (minSize > text2.GetGenerationSettings(text2.rectTransform.rect.size).resizeTextMinSize)
+			if (minSize > text.GetGenerationSettings(text.rectTransform.rect.size).resizeTextMinSize)
 			{
-				minSize = text2.GetGenerationSettings(text2.rectTransform.rect.size).resizeTextMinSize;
+				minSize = text.GetGenerationSettings(text.rectTransform.rect.size).resizeTextMinSize;
 			}
 		}
 		// The generator reports the size in scaled pixels; with 48 on a canvas of scale 2 the
 		// label size becomes 24.
-		fontSize = (int)((float)fontSize / GetComponentInParent<Canvas>().scaleFactor);
+		fontSize = (int)(fontSize / GetComponentInParent<Canvas>().scaleFactor);
 		if (fontSize < minSize)
 		{
 			fontSize = minSize;
 		}
-		texts = Texts;
-		foreach (Text text3 in texts)
+		foreach (Text text in Texts)
 		{
 			// Best fit is turned off so the fixed shared size sticks.
-			text3.resizeTextForBestFit = false;
-			text3.fontSize = fontSize;
+			text.resizeTextForBestFit = false;
+			text.fontSize = fontSize;
 		}
 	}
 

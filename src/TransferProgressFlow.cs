@@ -16,37 +16,31 @@ public class TransferProgressFlow : Singleton<TransferProgressFlow>
 
 	public void TransferProgress()
 	{
-		AndroidJavaClass androidJavaClass = new AndroidJavaClass("android.net.Uri");
-		AndroidJavaObject androidJavaObject = androidJavaClass.CallStatic<AndroidJavaObject>("parse", new object[1] { "content://com.bravinor.hex.progress" });
-		AndroidJavaClass androidJavaClass2 = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-		AndroidJavaObject @static = androidJavaClass2.GetStatic<AndroidJavaObject>("currentActivity");
-		AndroidJavaObject contentResolver = GetContentResolver(@static);
+		AndroidJavaClass uriClass = new AndroidJavaClass("android.net.Uri");
+		AndroidJavaObject uri = uriClass.CallStatic<AndroidJavaObject>("parse", "content://com.bravinor.hex.progress");
+		AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+		AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+		AndroidJavaObject contentResolver = GetContentResolver(currentActivity);
 		// The raw pointer is tested so a Java null from the call is caught.
 		if (contentResolver.GetRawObject() == IntPtr.Zero)
 		{
 			Debug.Log("HEXUS, Hex content resolver is null!");
 			return;
 		}
-		AndroidJavaObject cursor = GetCursor(contentResolver, androidJavaObject);
+		AndroidJavaObject cursor = GetCursor(contentResolver, uri);
 		if (cursor.GetRawObject() == IntPtr.Zero)
 		{
 			Debug.Log("HEXUS, Hex cursor is null!");
 			return;
 		}
-		Dictionary<string, string> dictionary = new Dictionary<string, string>();
-		bool flag = cursor.Call<bool>("moveToNext", new object[0]);
-		while (flag)
+		Dictionary<string, string> rows = new Dictionary<string, string>();
+		while (cursor.Call<bool>("moveToNext"))
 		{
 			// A key repeated in the cursor makes Add throw.
-			dictionary.Add(cursor.Call<string>("getString", new object[1] { 0 }), cursor.Call<string>("getString", new object[1] { 1 }));
-			flag = cursor.Call<bool>("moveToNext", new object[0]);
+			rows.Add(cursor.Call<string>("getString", 0), cursor.Call<string>("getString", 1));
 		}
-		cursor.Call("close", new object[0]);
-		PortActivityPrefs(dictionary);
-		Dictionary<string, object> dictionary2 = new Dictionary<string, object>();
-		dictionary2.Add("NoAds", Singleton<PlayerProgressManager>.inst.IsRemovedAds);
-		dictionary2.Add("Unlim", Singleton<PlayerProgressManager>.inst.IsUnlimitedHints);
-		dictionary2.Add("Levels", Singleton<PlayerProgressManager>.inst.CompletedLevelsCount);
+		cursor.Call("close");
+		PortActivityPrefs(rows);
 	}
 
 	private void PortActivityPrefs(Dictionary<string, string> data)
@@ -57,32 +51,32 @@ public class TransferProgressFlow : Singleton<TransferProgressFlow>
 		{
 			Singleton<PlayerProgressManager>.inst.SetRemovedAds();
 		}
-		int num = DataGetInt(data, "hints", BuildConfigurator.Instance.Hints.StartHints);
-		// -999 is the marker for unlimited hints; any other number becomes the hint count.
-		if (num == -999)
+		int hints = DataGetInt(data, "hints", BuildConfigurator.Instance.Hints.StartHints);
+		// UnlimitedHintsNumber (-999) marks unlimited hints; any other number becomes the hint count.
+		if (hints == PlayerProgressManager.UnlimitedHintsNumber)
 		{
 			Singleton<PlayerProgressManager>.inst.SetUnlimitedHints();
 		}
 		else
 		{
-			Singleton<PlayerProgressManager>.inst.SetHintsAvalible(num);
+			Singleton<PlayerProgressManager>.inst.SetHintsAvalible(hints);
 		}
 		// Both packs are matched by "level_completed_" plus the level title, and each matched
 		// level is saved and its menu item refilled.
 		foreach (LevelListItemInfo level in Singleton<LevelSerialization>.inst.BasicPack.levels)
 		{
-			if (DataGetBool(data, "level_completed_" + level.title, false))
+			if (DataGetBool(data, PrefsLevelCompletedKey + level.title, false))
 			{
 				Singleton<PlayerProgressManager>.inst.SaveLevelCompleted(level.title, true);
 				Singleton<LevelsMenuView>.inst.RefillLevel(level);
 			}
 		}
-		foreach (LevelListItemInfo level2 in Singleton<LevelSerialization>.inst.AdvancedPack.levels)
+		foreach (LevelListItemInfo level in Singleton<LevelSerialization>.inst.AdvancedPack.levels)
 		{
-			if (DataGetBool(data, "level_completed_" + level2.title, false))
+			if (DataGetBool(data, PrefsLevelCompletedKey + level.title, false))
 			{
-				Singleton<PlayerProgressManager>.inst.SaveLevelCompleted(level2.title, true);
-				Singleton<LevelsMenuView>.inst.RefillLevel(level2);
+				Singleton<PlayerProgressManager>.inst.SaveLevelCompleted(level.title, true);
+				Singleton<LevelsMenuView>.inst.RefillLevel(level);
 			}
 		}
 		// Runs after all levels are saved so the refreshed state and the later count include
@@ -111,17 +105,17 @@ public class TransferProgressFlow : Singleton<TransferProgressFlow>
 	{
 		// Saved states are indexed 0 to size minus 1; each title is remapped, and empty titles or
 		// levels already completed are skipped.
-		int num = DataGetInt(data, "state_list_size", 0);
-		if (num != 0)
+		int stateCount = DataGetInt(data, "state_list_size", 0);
+		if (stateCount != 0)
 		{
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < stateCount; i++)
 			{
-				string text = DataGetString(data, "state_list_file_" + i, null);
-				text = CheckForReplace(text);
-				if (!string.IsNullOrEmpty(text) && !Singleton<PlayerProgressManager>.inst.IsLevelCompleted(text))
+				string title = DataGetString(data, "state_list_file_" + i, null);
+				title = CheckForReplace(title);
+				if (!string.IsNullOrEmpty(title) && !Singleton<PlayerProgressManager>.inst.IsLevelCompleted(title))
 				{
 					string state = DataGetString(data, "state_list_state_" + i, null);
-					Singleton<PlayerProgressManager>.inst.SaveUncompletedGame(Singleton<LevelSerialization>.inst.FindLevelFilenameByTitle(text), state);
+					Singleton<PlayerProgressManager>.inst.SaveUncompletedGame(Singleton<LevelSerialization>.inst.FindLevelFilenameByTitle(title), state);
 				}
 			}
 		}
@@ -194,13 +188,6 @@ public class TransferProgressFlow : Singleton<TransferProgressFlow>
 	{
 		// Empty arrays and strings fill the projection, selection, arguments and sort order of
 		// ContentResolver.query.
-		return contentResolver.Call<AndroidJavaObject>("query", new object[5]
-		{
-			uriObject,
-			new string[0],
-			string.Empty,
-			new string[0],
-			string.Empty
-		});
+		return contentResolver.Call<AndroidJavaObject>("query", uriObject, new string[0], string.Empty, new string[0], string.Empty);
 	}
 }

@@ -21,7 +21,7 @@ public class TreasuryView : Singleton<TreasuryView>, IView
     {
         // Screens with a width-to-height ratio above 0.7 get images scaled by that ratio. At
         // 1536x2048 the ratio is 0.75, so the images scale to 0.75.
-        float currAspect = (float)Screen.width/(float)Screen.height;
+        float currAspect = (float)Screen.width/Screen.height;
         //ipad 4:3
         if (currAspect > 0.7f)
         {
