@@ -342,8 +342,8 @@ public class BoardHex : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
     }
 
     private void ClearLines() {
-        foreach (string val in Enum.GetNames(typeof(LineDirectionType))) {
-            Image line = getFieldByType<Image>(val);
+        foreach (string directionName in Enum.GetNames(typeof(LineDirectionType))) {
+            Image line = getFieldByType<Image>(directionName);
 	        if(line != null){
 	            line.enabled = false;
 	            // Each edge image must have its light image as its first child.
@@ -464,9 +464,9 @@ public class BoardHex : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
 
     public void UseHint()
     {
-        if (CanUseHint())
+        if (TryUseHint())
         {
-            // Charged only when CanUseHint actually changed something, since CheckSolution already
+            // Charged only when TryUseHint actually changed something, since CheckSolution already
             // moves or fixes the tile.
             Singleton<PlayerProgressManager>.inst.UseOneHintAvailible();
             Singleton<PlayerProgressManager>.inst.RegisterHintUse(Singleton<GameView>.inst.currentLevel.title);
@@ -479,7 +479,7 @@ public class BoardHex : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
         Singleton<GameView>.inst.HintBtnStateCheck();
     }
 
-    private bool CanUseHint()
+    private bool TryUseHint()
     {
         Debug.Log("CATCH FOR EX 1");
         BoardCell curCell = transform.parent.GetComponent<BoardCell>();
@@ -534,7 +534,7 @@ public class BoardHex : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
     {
         if (cellInfo.hexInfo.rotationType != RotationType.NoRotate)
         {  // юзер попал на свою плтику которую надо было вращать(но в месте пресечения)
-            RotateHexV2(cellSolutionInfo);
+            RotateHexAndPlace(cellSolutionInfo);
             return true;
         }
 
@@ -583,7 +583,7 @@ public class BoardHex : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
         cellInfo.hexInfo.@fixed = true;
     }
 
-    private void RotateHexV2(CellInfo cellSolutionInfo)
+    private void RotateHexAndPlace(CellInfo cellSolutionInfo)
     {
         RotateToAngle(cellInfo.hexInfo.GetRotationAngle(LineDirectionType.Top) - cellInfo.hexInfo.GetRotationAngle(), true);
         cellInfo.hexInfo.currentRotation = LineDirectionType.Top;

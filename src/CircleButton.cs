@@ -9,11 +9,11 @@ public class CircleButton : MonoBehaviour
     private void Start()
     {
         var rt      = GetComponent<RectTransform>();
-        var r       = rt.sizeDelta.x;
+        var width   = rt.sizeDelta.x;
         // Distances are divided by the button width, so a button at (200, 0) with width 100 gets
         // radius 2, X -2 and Y 0.
-        var radius  = rt.localPosition.magnitude / r;
-        var coords  = (-rt.localPosition) / r;
+        var radius  = rt.localPosition.magnitude / width;
+        var coords  = (-rt.localPosition) / width;
         var graphic = GetComponent<Graphic>();
         // A copy keeps these per-button values off the material other buttons share.
         var mat     = new Material(graphic.material);

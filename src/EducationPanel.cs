@@ -633,17 +633,17 @@ public class EducationPanel : MonoBehaviour, IOverlay, IPopup
     /// </summary>
     private BoardCell GenerateCell(BoardCell boardCell)
     {
-        BoardCell tmpCell = Instantiate(boardCell.gameObject).GetComponent<BoardCell>();
-        tmpCell.background.rectTransform.SetParent(fadeImage.transform);
-        tmpCell.background.rectTransform.localScale = Vector3.one;
-        tmpCell.background.rectTransform.anchoredPosition = boardCell.background.rectTransform.anchoredPosition;
+        BoardCell ghostCell = Instantiate(boardCell.gameObject).GetComponent<BoardCell>();
+        ghostCell.background.rectTransform.SetParent(fadeImage.transform);
+        ghostCell.background.rectTransform.localScale = Vector3.one;
+        ghostCell.background.rectTransform.anchoredPosition = boardCell.background.rectTransform.anchoredPosition;
         // First sibling keeps the ghost behind the finger and the arrows.
-        tmpCell.background.rectTransform.SetAsFirstSibling();
-        tmpCell.background.enabled = false;
+        ghostCell.background.rectTransform.SetAsFirstSibling();
+        ghostCell.background.enabled = false;
 
         // Only a cell whose hex has RotationType.NoRotate is dimmed to 0.6 alpha.
         if (boardCell.boardHex.cellInfo.hexInfo.rotationType == RotationType.NoRotate)
-            tmpCell.boardHex.background.CrossFadeAlpha(0.6f, 0.05f, true);
+            ghostCell.boardHex.background.CrossFadeAlpha(0.6f, 0.05f, true);
 
         var oldCellInfo = boardCell.boardHex.cellInfo;
         // The copy gets a fresh CellInfo flagged educationFake that keeps only the current
@@ -651,8 +651,8 @@ public class EducationPanel : MonoBehaviour, IOverlay, IPopup
         HexInfo hex = new HexInfo();
         hex.currentRotation = oldCellInfo.hexInfo.currentRotation;
 
-        tmpCell.boardHex.cellInfo = new CellInfo() { hexInfo = hex, educationFake = true };
-        return tmpCell;
+        ghostCell.boardHex.cellInfo = new CellInfo() { hexInfo = hex, educationFake = true };
+        return ghostCell;
     }
 
     /// <summary>

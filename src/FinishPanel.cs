@@ -219,25 +219,25 @@ public class FinishPanel : MonoBehaviour,IOverlay,IPopup
 		int levelNum = currentLevel.GetLevelNum();
 
 		// Unknown letters are reported as difficulty 1.
-		int diff = 1;
+		int difficulty = 1;
 		switch (levelLetter)
 		{
 			case "N":
-				diff = 1;
+				difficulty = 1;
 				break;
 			
 			case "A":
-				diff = 2;
+				difficulty = 2;
 				break;
 			
 			case "M":
-				diff = 3;
+				difficulty = 3;
 				break;
 		}
 
 		Jallaren.Instance.Send56aEvent("level",
 			new KeyValuePair<string, string>("levelid", levelNum.ToString()),
-			new KeyValuePair<string, string>("difficulty", diff.ToString()));
+			new KeyValuePair<string, string>("difficulty", difficulty.ToString()));
 
 
 
@@ -348,9 +348,8 @@ public class FinishPanel : MonoBehaviour,IOverlay,IPopup
 			{
 				if (Mathf.RoundToInt(initSizeDeltaMagn) == Mathf.RoundToInt(LeftPanel.sizeDelta.magnitude))
 				{
-					const float x = 1.1f;
-					LeftPanel.sizeDelta   *= x;
-					RightPanel.sizeDelta  *= x;
+					LeftPanel.sizeDelta   *= ROT_MULT;
+					RightPanel.sizeDelta  *= ROT_MULT;
 
 					// Buttons move up by height/3.5 in the enlarged case, and the same amount is
 					// subtracted when reverting, so positions return to where they started.
@@ -361,9 +360,8 @@ public class FinishPanel : MonoBehaviour,IOverlay,IPopup
 			else {
 				if (Mathf.RoundToInt(initSizeDeltaMagn) != Mathf.RoundToInt(LeftPanel.sizeDelta.magnitude))
 				{
-					const float x = 1.1f;
-					LeftPanel.sizeDelta   /= x;
-					RightPanel.sizeDelta  /= x;
+					LeftPanel.sizeDelta   /= ROT_MULT;
+					RightPanel.sizeDelta  /= ROT_MULT;
 
 					NextGameBtn.image.rectTransform.anchoredPosition -= new Vector2(0, NextGameBtn.image.rectTransform.GetHeight() / 3.5f);
 					MenuBtn.image.rectTransform.anchoredPosition     -= new Vector2(0, MenuBtn.image.rectTransform.GetHeight() / 3.5f);

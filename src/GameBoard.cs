@@ -56,17 +56,17 @@ public class GameBoard : Singleton<GameBoard> {
         int side = GetBoardWidth (levelInfo.side);
         int cellIndex = 0;
         for (int col = 0; col < side; col++) {
-            List<BoardCell> hrow = new List<BoardCell> ();
+            List<BoardCell> column = new List<BoardCell> ();
 
             // Columns grow from side cells to 2*side-1 in the middle and shrink back, e.g. side 3
             // gives heights 3,4,5,4,3.
             for (int row = 0; row < GetColumnHeigth (col, levelInfo.side); row++) {
                 BoardCell cellObj = CreateCellSocket (col, row, levelInfo.side, levelInfo.rotation);
                 cellObj.cellIndex = cellIndex++;
-                hrow.Add (cellObj);
+                column.Add (cellObj);
             }
 
-            boardCells.Add (hrow);
+            boardCells.Add (column);
         }
 
         // Neighbours are linked only after every column exists, since GetCell looks up cells in
@@ -124,8 +124,8 @@ public class GameBoard : Singleton<GameBoard> {
 
     void CheckAllForHighlight () {
 
-        foreach (var hRow in boardCells) {
-            foreach (var h in hRow) {
+        foreach (var column in boardCells) {
+            foreach (var h in column) {
                 if (h.boardHex != null) {
                     h.boardHex.CheckHighLight ();
                 }
@@ -134,8 +134,8 @@ public class GameBoard : Singleton<GameBoard> {
     }
 
     void ClearBoard () {
-        foreach (var hRow in boardCells) {
-            foreach (var h in hRow) {
+        foreach (var column in boardCells) {
+            foreach (var h in column) {
                 DestroyImmediate (h.gameObject);
             }
         }
@@ -149,8 +149,8 @@ public class GameBoard : Singleton<GameBoard> {
     public void FillByLevel (LevelInfo levelInfo) {
 
         int cellInfoIndex = 0;
-        foreach (var hRow in boardCells) {
-            foreach (var h in hRow) {
+        foreach (var column in boardCells) {
+            foreach (var h in column) {
                 // startCellsInfo must hold at least as many entries as there are cells, in
                 // column-then-row order.
                 h.Init (levelInfo.startCellsInfo[cellInfoIndex]);
@@ -165,8 +165,8 @@ public class GameBoard : Singleton<GameBoard> {
     /// </summary>
     void FillNeighbours (LevelInfo levelInfo) {
 
-        foreach (var hRow in boardCells) {
-            foreach (var h in hRow) {
+        foreach (var column in boardCells) {
+            foreach (var h in column) {
                 h.neighbours[LineDirectionType.Top] = GetCell (h.cellColumn, h.cellRow + 1);
                 h.neighbours[LineDirectionType.Bottom] = GetCell (h.cellColumn, h.cellRow - 1);
 
@@ -254,8 +254,8 @@ public class GameBoard : Singleton<GameBoard> {
 
     public bool CheckForFinish () {
 
-        foreach (List<BoardCell> hRow in boardCells) {
-            foreach (BoardCell h in hRow) {
+        foreach (List<BoardCell> column in boardCells) {
+            foreach (BoardCell h in column) {
                 // Any unsolved cell ends the check early; an empty board counts as finished.
                 if (h.isSolved () == false)
                     return false;
@@ -269,8 +269,8 @@ public class GameBoard : Singleton<GameBoard> {
 
         List<BoardCell> list = new List<BoardCell> ();
 
-        foreach (List<BoardCell> hRow in boardCells) {
-            foreach (BoardCell h in hRow) {
+        foreach (List<BoardCell> column in boardCells) {
+            foreach (BoardCell h in column) {
                 list.Add (h);
             }
 
@@ -283,8 +283,8 @@ public class GameBoard : Singleton<GameBoard> {
 
         List<BoardCell> list = new List<BoardCell> ();
 
-        foreach (var hRow in boardCells) {
-            foreach (BoardCell h in hRow) {
+        foreach (var column in boardCells) {
+            foreach (BoardCell h in column) {
                 list.Add (h);
             }
         }

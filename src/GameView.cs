@@ -148,18 +148,10 @@ public class GameView : Singleton<GameView>, IView
     /// </summary>
     public void FinishGame()
     {
-        int hintsUsed = PlayerPrefs.GetInt("hints_use_" + currentLevel.title, 0);
-
         // The block runs only when SaveLevelCompleted returns true; otherwise only the menu
         // refresh, sound, popup and finish panel run.
         if (Singleton<PlayerProgressManager>.inst.SaveLevelCompleted(currentLevel.title))
         {
-            Treasure treasure = Singleton<TreasuryController>.inst.FindTreasureForLevel(currentLevel.title);
-            if (treasure != null && !treasure.Unlocked)
-            {
-                string openedTreasureId = treasure.treasuryId;
-            }
-            int total = Singleton<LevelSerialization>.inst.GetLevelTotalNumber(currentLevel);
             Singleton<PlayerProgressManager>.inst.RefreshAvailableLevels(currentLevel.pack);
         }
 

@@ -76,24 +76,24 @@ public class GrannyController : Singleton<GrannyController>
 
     public void UpdateGrannyProgress(String packId)
     {
-        int oldGrannyProgress = PlayerPrefs.GetInt("granny_progress_lev_" + packId);
+        int grannyProgress = PlayerPrefs.GetInt("granny_progress_lev_" + packId);
         // Granny's progress is compared with the pack shown in the levels menu, not with packId.
         // More than 8 ahead she gains 0–1, otherwise 0–2.
-        if (oldGrannyProgress - Singleton<PlayerProgressManager>.inst.LevelsCompletedInPack(Singleton<LevelsMenuView>.inst.currentPack).Count > 8)
+        if (grannyProgress - Singleton<PlayerProgressManager>.inst.LevelsCompletedInPack(Singleton<LevelsMenuView>.inst.currentPack).Count > 8)
         {
-            oldGrannyProgress += UnityEngine.Random.Range(0, 2);
+            grannyProgress += UnityEngine.Random.Range(0, 2);
         }
         else
         {
-            oldGrannyProgress += UnityEngine.Random.Range(0, 3);
+            grannyProgress += UnityEngine.Random.Range(0, 3);
         }
 
         PackInfo searchedPack = Singleton<LevelSerialization>.inst.FindPackById(packId);
-        if (oldGrannyProgress >= searchedPack.levels.Count)
+        if (grannyProgress >= searchedPack.levels.Count)
         {
-            oldGrannyProgress = searchedPack.levels.Count - 1;
+            grannyProgress = searchedPack.levels.Count - 1;
         }
-        PlayerPrefs.SetInt("granny_progress_lev_" + packId, oldGrannyProgress);
+        PlayerPrefs.SetInt("granny_progress_lev_" + packId, grannyProgress);
     }
 
     private Vector2 GetGrannyPosition(Boolean isDown)

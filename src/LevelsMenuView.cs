@@ -149,19 +149,19 @@ public class LevelsMenuView : Singleton<LevelsMenuView>, IView
     /// 0 to 5 step right and slowly rise. Indices 6 to 11 run back leftward two rows higher,
     /// alternating half a cell up and down. Each column step is 0.75 of a cell width.
     /// </summary>
-    Vector2 GetLevelPosition(int num, float width, float height)
+    Vector2 GetLevelPosition(int levelIndex, float width, float height)
     {
         var delta_width = width * 0.75f;
-        var position = num % 6;
-        var pos_y = num % 12;
-        var offset_y = Mathf.Floor(num / 12f) * 4f * height;
+        var position = levelIndex % 6;
+        var pos_y = levelIndex % 12;
+        var offset_y = Mathf.Floor(levelIndex / 12f) * 4f * height;
         if (pos_y < 3)
             return new Vector2(startPosition.x + position * delta_width, startPosition.y + (pos_y + 2) * height / 2 - 1.5f * height + offset_y);
         else
             if (pos_y > 2 && pos_y < 6)
             return new Vector2(startPosition.x + position * delta_width, startPosition.y + pos_y * height / 2 - 1.5f * height + offset_y);
         else
-            return new Vector2(startPosition.x + (5f * delta_width) - (position * delta_width), startPosition.y + (num % 2) * height / 2 + 2 * height + offset_y);
+            return new Vector2(startPosition.x + (5f * delta_width) - (position * delta_width), startPosition.y + (levelIndex % 2) * height / 2 + 2 * height + offset_y);
     }
 
     public Vector2 GetLevelImagePosition(int levelNum)

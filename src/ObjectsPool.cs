@@ -28,7 +28,7 @@ public class ObjectsPool : Singleton<ObjectsPool>
 		}
 		else
 		{
-			GameObject go = (GameObject)Instantiate(pools.First(p => p.poolName == poolName).prefab, position, rotation);
+			GameObject go = Instantiate(pools.First(p => p.poolName == poolName).prefab, position, rotation);
 			po = go.AddComponent<PoolObject>();
 			po.poolName = poolName;
 		}

@@ -26,20 +26,19 @@ public class PacksMenuView : Singleton<PacksMenuView>, IView
 
     void FillPacksInfo()
     {
-        var packs = Singleton<LevelSerialization>.inst.Packs;
-        Fill(packs);
+        Fill(Singleton<LevelSerialization>.inst.Packs);
     }
 
     /// <summary>
     /// Each pack view is matched to data by packId. Views with no matching pack are left unchanged.
     /// </summary>
-    void Fill(List<PackInfo> pcks)
+    void Fill(List<PackInfo> packInfos)
     {
-        foreach (var pack in this.packs)
+        foreach (var packView in this.packs)
         {
-            PackInfo pi = pcks.Find(pa => pa.packId == pack.packId);
-            if (pi != null)
-                pack.FillPack(pi);
+            PackInfo packInfo = packInfos.Find(pa => pa.packId == packView.packId);
+            if (packInfo != null)
+                packView.FillPack(packInfo);
         }
         // Unsubscribing first stops repeated fills from stacking reset handlers.
         Singleton<PlayerProgressManager>.inst.OnProgressResetted -= FillPacksInfo;

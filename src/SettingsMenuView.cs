@@ -70,8 +70,6 @@ public class SettingsMenuView : Singleton<SettingsMenuView>, IView
 			    // The reset happens before the sync question is asked, so both sync choices start
 			    // from progress that is already cleared.
 			    Singleton<PlayerProgressManager>.inst.ResetProgress();
-                // This dictionary is built but not read in the code shown.
-                Dictionary<string, object> response = new Dictionary<string, object> { { "Levels", Singleton<PlayerProgressManager>.inst.CompletedLevelsCount } };
                 // With sync on, the player chooses between turning sync off and sending the reset
                 // to sync. With sync off, only a confirmation is shown.
                 if (Singleton<SyncController>.inst.IsSyncEnabled) {

@@ -72,7 +72,7 @@ public abstract class ToggleButton : MonoBehaviour, IEventSystemHandler
         }
         if (animate)
         {
-            var tween = LeanTween.move(foreground.rectTransform, newPos, buttonSwitchSpeed);
+            LeanTween.move(foreground.rectTransform, newPos, buttonSwitchSpeed);
         }
         else
         {

@@ -90,11 +90,9 @@ public class TreasuryView : Singleton<TreasuryView>, IView
     /// </summary>
     string GetLevelNameAndNumber(string levelTitle)
     {
-        string pack = levelTitle.Substring(0, levelTitle.IndexOf("-"));
+        string packNumber = levelTitle.Substring(0, levelTitle.IndexOf("-"));
         string number = levelTitle.Substring(levelTitle.IndexOf("-") +1, levelTitle.Length - levelTitle.IndexOf("-") - 1);
-        string levelName = number + " (" + Singleton<LevelSerialization>.inst.GetPackName("pack" + pack) + ")";
-
-        return levelName;
+        return number + " (" + Singleton<LevelSerialization>.inst.GetPackName("pack" + packNumber) + ")";
     }
 
     public void ToMain()

@@ -109,12 +109,11 @@ namespace BraviNor
     
 		Dictionary<string, string> GetHeaders()
 		{
-			var headers = new Dictionary<string, string> {
+			return new Dictionary<string, string> {
 				{ "Accept", "*/*" },
 				{ "Accept-Encoding", "gzip, deflate" },
 				{ "User-Agent", "runscope/0.1" },
 			};
-			return headers;
 		}
 
 		void SetHeaders(UnityWebRequest request)
